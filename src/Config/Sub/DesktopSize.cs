@@ -1,0 +1,9 @@
+namespace ARC.Config.Sub
+{
+    /// <summary>
+    /// Holds no settings.
+    /// </summary>
+    public class DesktopSize
+    {
+    }
+}

@@ -1,0 +1,55 @@
+using ARC.Forms.RoboScratch.Utility;
+using System.Text;
+using Xamarin.Forms;
+
+namespace ARC.Forms.RoboScratch.UC
+{
+    public class UCCameraWaitForGlyph : UCBase
+    {
+        public readonly static Color _BG_COLOR = Color.FromRgb(128, 128, 0);
+
+        public UCCameraWaitForGlyph() : base("Wait For Glyph", SleepControlTypeEnum.IsASleep)
+        {
+            _TYPE = FormRoboScratch.ControlTypeEnum.CameraWaitForGlyph;
+
+            BackgroundColor = _BG_COLOR;
+            HelpTxt = "Wait until the camera detects a glyph";
+        }
+
+        public override Item GetConfiguration()
+        {
+            var item = new Item();
+            return item;
+        }
+
+        public override void SetConfiguration(Item item)
+        {
+        }
+
+        /// <summary>
+        /// Emits the wait once per camera device; with no camera configured the script is empty and
+        /// the block does nothing.
+        /// </summary>
+        public override string GetScriptCommand()
+        {
+            var sb = new StringBuilder();
+            foreach (var conFrm in FormMainMenu.GetConfigurationFormByType("CameraDevice"))
+            {
+                sb.AppendFormat("controlCommand(\"{0}\", \"CameraMovementTrackDisable\");", conFrm.Title); sb.AppendLine();
+                // Tracking scripts are switched off during the wait so a detected glyph only ends
+                // the wait.
+                sb.AppendFormat("controlCommand(\"{0}\", \"CameraUseTrackingScripts\", false);", conFrm.Title); sb.AppendLine();
+                sb.AppendFormat("controlCommand(\"{0}\", \"CameraGlyphTracking\");", conFrm.Title); sb.AppendLine();
+
+                // Busy-waits in the script until the camera reports tracking.
+                sb.AppendLine("while (!getVar(\"$CameraIsTracking\"));");
+
+                sb.AppendFormat("controlCommand(\"{0}\", \"CameraDisableTracking\");", conFrm.Title); sb.AppendLine();
+                // Restores tracking scripts after the wait, undoing the earlier setup.
+                sb.AppendFormat("controlCommand(\"{0}\", \"CameraUseTrackingScripts\", true);", conFrm.Title); sb.AppendLine();
+            }
+
+            return sb.ToString();
+        }
+    }
+}

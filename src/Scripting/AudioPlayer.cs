@@ -1,0 +1,23 @@
+using System.Resources;
+using TALBEREL.Properties;
+
+namespace ARC.Scripting
+{
+    /// <summary>
+    /// Play and Stop currently do nothing.
+    /// </summary>
+    class AudioPlayer
+    {
+
+        private static SoundPlayer _sp;
+
+        public static void Play(string filename)
+        {
+        }
+
+        public static void Stop()
+        {
+        }
+
+    }
+}
