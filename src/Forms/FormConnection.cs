@@ -108,7 +108,7 @@ namespace ARC.Forms
 
 		protected override void OnAppearing()
 		{
-			string ssid = Common.GetCurrentWiFiSSID();
+			string ssid = SharedForms.Android.Common.GetCurrentWiFiSSID();
 			// An empty value and the "<unknown ssid>" placeholder both mean no usable network
 			// name, so the button offers the settings page instead.
 			if (ssid == String.Empty || ssid == "<unknown ssid>")

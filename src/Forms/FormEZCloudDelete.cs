@@ -1,6 +1,5 @@
 using System;
 using Xamarin.Forms;
-using ARC_Android;
 
 
 using ARC;

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using System;
 using ARC.Forms.UIHelpers;
 using Android.Views;
-using ARC.Storage;
 using System.Net;
 using ARC.Config;
 
@@ -81,7 +80,7 @@ namespace ARC.Forms
         protected override void OnAppearing()
         {
             // get the registry auth guid for the webservice request
-            _authGuid = TALBEREL.Helpers.Common.GetRegistryEntry(ARC.Config.Constants.RegistryKeys.WebserviceAuthGuid, string.Empty);
+            _authGuid = Common.GetRegistryEntry(Constants.RegistryKeys.WebserviceAuthGuid, string.Empty);
 
             // run the title scale timer
             _timer = new System.Timers.Timer();
@@ -270,7 +269,7 @@ namespace ARC.Forms
                 // The full exception, not just its message, is shown to the user.
                 Device.BeginInvokeOnMainThread(() => _lblDownloading.Text = string.Format("Error Downloading: {0}", ex));
 
-                TALBEREL.Helpers.TALBERELManager.Log("Error downloading app: {0}", ex);
+                TALBERELManager.Log("Error downloading app: {0}", ex);
             }
         }
 

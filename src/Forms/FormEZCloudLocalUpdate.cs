@@ -4,7 +4,6 @@ using System.Linq;
 using ARC.Config;
 using ARC.Forms.UC;
 using ARC.Forms.UIHelpers;
-using ARC.Project_Options;
 using Xamarin.Forms;
 
 namespace ARC.Forms

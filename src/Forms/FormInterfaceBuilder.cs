@@ -60,7 +60,7 @@ namespace ARC.Forms
             }
             catch (Exception ex)
             {
-                TALBEREL.Helpers.TALBERELManager.Log("Error rendering custom interface: {0}", ex);
+                TALBERELManager.Log("Error rendering custom interface: {0}", ex);
 
                 Device.BeginInvokeOnMainThread(async () => await DisplayAlert("Interface Error", ex.Message, "Ok"));
             }

@@ -1,7 +1,6 @@
 using Android.Views;
 using ARC.Forms.UIHelpers;
 using TALBEREL;
-using TALBEREL.Enums;
 using System;
 using Xamarin.Forms;
 
@@ -24,7 +23,7 @@ namespace ARC.Forms
 
             // add the clear log button
             var btn = new UIButton("Clear Log");
-            btn.BackgroundColor = ARC.Config.Constants.COLOR_BLUE;
+            btn.BackgroundColor = Constants.COLOR_BLUE;
             btn.TextColor = Color.White;
             btn.Clicked += btnRow_OnClearClick;
             layoutContent.Children.Add(btn);

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
 using ARC.Config;
-using ARC.Controls;
 using ARC.Forms.UIHelpers;
 using ARC.Scripting;
 using TALBEREL;

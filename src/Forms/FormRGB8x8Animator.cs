@@ -162,9 +162,9 @@ namespace ARC.Forms
                     }
                     else if (values.Length == 3)
                     {
-                        Boolean red = Scripting.EZScript.Helper.GetTrueOrFalse(values[0]) == TALBEREL.Scripting.Script.TrueOrFalse.True;
-                        Boolean green = Scripting.EZScript.Helper.GetTrueOrFalse(values[1]) == TALBEREL.Scripting.Script.TrueOrFalse.True;
-                        Boolean blue = Scripting.EZScript.Helper.GetTrueOrFalse(values[2]) == TALBEREL.Scripting.Script.TrueOrFalse.True;
+                        Boolean red = Scripting.EZScript.Helper.GetTrueOrFalse(values[0]) == Scripting.EZScript.Helper.TrueFalseEnum.True;
+                        Boolean green = Scripting.EZScript.Helper.GetTrueOrFalse(values[1]) == Scripting.EZScript.Helper.TrueFalseEnum.True;
+                        Boolean blue = Scripting.EZScript.Helper.GetTrueOrFalse(values[2]) == Scripting.EZScript.Helper.TrueFalseEnum.True;
                         rgb.RGB8x8.CanvasClear(red, green, blue);
                     }
                     else
@@ -184,9 +184,9 @@ namespace ARC.Forms
                         // channels are on/off flags, not intensities.
                         byte x = Scripting.EZScript.Helper.GetByte(values[0]);
                         byte y = Scripting.EZScript.Helper.GetByte(values[1]);
-                        Boolean red = Scripting.EZScript.Helper.GetTrueOrFalse(values[2]) == TALBEREL.Scripting.Script.TrueOrFalse.True;
-                        Boolean green = Scripting.EZScript.Helper.GetTrueOrFalse(values[3]) == TALBEREL.Scripting.Script.TrueOrFalse.True;
-                        Boolean blue = Scripting.EZScript.Helper.GetTrueOrFalse(values[4]) == TALBEREL.Scripting.Script.TrueOrFalse.True;
+                        Boolean red = Scripting.EZScript.Helper.GetTrueOrFalse(values[2]) == Scripting.EZScript.Helper.TrueFalseEnum.True;
+                        Boolean green = Scripting.EZScript.Helper.GetTrueOrFalse(values[3]) == Scripting.EZScript.Helper.TrueFalseEnum.True;
+                        Boolean blue = Scripting.EZScript.Helper.GetTrueOrFalse(values[4]) == Scripting.EZScript.Helper.TrueFalseEnum.True;
                         rgb.RGB8x8.CanvasSetPixel(x, y, red, green, blue);
                     }
                     else
@@ -203,9 +203,9 @@ namespace ARC.Forms
                         byte y0 = Scripting.EZScript.Helper.GetByte(values[1]);
                         byte x1 = Scripting.EZScript.Helper.GetByte(values[2]);
                         byte y1 = Scripting.EZScript.Helper.GetByte(values[3]);
-                        Boolean red = Scripting.EZScript.Helper.GetTrueOrFalse(values[4]) == TALBEREL.Scripting.Script.TrueOrFalse.True;
-                        Boolean green = Scripting.EZScript.Helper.GetTrueOrFalse(values[5]) == TALBEREL.Scripting.Script.TrueOrFalse.True;
-                        Boolean blue = Scripting.EZScript.Helper.GetTrueOrFalse(values[6]) == TALBEREL.Scripting.Script.TrueOrFalse.True;
+                        Boolean red = Scripting.EZScript.Helper.GetTrueOrFalse(values[4]) == Scripting.EZScript.Helper.TrueFalseEnum.True;
+                        Boolean green = Scripting.EZScript.Helper.GetTrueOrFalse(values[5]) == Scripting.EZScript.Helper.TrueFalseEnum.True;
+                        Boolean blue = Scripting.EZScript.Helper.GetTrueOrFalse(values[6]) == Scripting.EZScript.Helper.TrueFalseEnum.True;
                         rgb.RGB8x8.CanvasLine(x0, y0, x1, y1, red, green, blue);
                     }
                     else
@@ -223,9 +223,9 @@ namespace ARC.Forms
                         byte y0 = Scripting.EZScript.Helper.GetByte(values[1]);
                         byte x1 = Scripting.EZScript.Helper.GetByte(values[2]);
                         byte y1 = Scripting.EZScript.Helper.GetByte(values[3]);
-                        Boolean red = Scripting.EZScript.Helper.GetTrueOrFalse(values[4]) == TALBEREL.Scripting.Script.TrueOrFalse.True;
-                        Boolean green = Scripting.EZScript.Helper.GetTrueOrFalse(values[5]) == TALBEREL.Scripting.Script.TrueOrFalse.True;
-                        Boolean blue = Scripting.EZScript.Helper.GetTrueOrFalse(values[6]) == TALBEREL.Scripting.Script.TrueOrFalse.True;
+                        Boolean red = Scripting.EZScript.Helper.GetTrueOrFalse(values[4]) == Scripting.EZScript.Helper.TrueFalseEnum.True;
+                        Boolean green = Scripting.EZScript.Helper.GetTrueOrFalse(values[5]) == Scripting.EZScript.Helper.TrueFalseEnum.True;
+                        Boolean blue = Scripting.EZScript.Helper.GetTrueOrFalse(values[6]) == Scripting.EZScript.Helper.TrueFalseEnum.True;
                         rgb.RGB8x8.CanvasRectangle(x0, y0, x1, y1, red, green, blue);
                     }
                     else

@@ -187,7 +187,7 @@ namespace ARC.Forms
 			{
 				if (sbs.SamplePosition == samplePosition)
 				{
-					ScriptManager.GetExecutor("SoundBoardv4-script-executor").StartScriptASync(sbs.ScriptDefinition);
+					ARC.Scripting.ScriptManager.GetExecutor("SoundBoardv4-script-executor").StartScriptASync(sbs.ScriptDefinition);
 					return;
 				}
 			}

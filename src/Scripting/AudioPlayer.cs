@@ -1,5 +1,4 @@
 using System.Resources;
-using TALBEREL.Properties;
 
 namespace ARC.Scripting
 {

@@ -1,6 +1,6 @@
 using System;
 using ARC.Config.Sub.Reusable;
-using TALBEREL.ADC;
+using static TALBEREL.ADC;
 
 namespace ARC.Config.Sub
 {

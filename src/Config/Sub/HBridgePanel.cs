@@ -1,5 +1,5 @@
 using ARC.Config.Sub.Reusable;
-using TALBEREL.Digital;
+using static TALBEREL.Digital;
 using System;
 
 namespace ARC.Config.Sub

@@ -1,11 +1,8 @@
 using ARC.Config;
 using ARC.Forms.UC;
 using ARC.Forms.UIHelpers;
-using ARC.IO.FileUtilities;
 using ARC.Scripting;
 using ARC.Services.AutoPosition;
-using TALBEREL.Android.Forms.Settings;
-using TALBEREL.FileUtilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

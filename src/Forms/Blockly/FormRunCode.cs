@@ -1,5 +1,4 @@
 using ARC.Config.Sub.Reusable;
-using ARC.Forms.BaseControlArea;
 using ARC.Forms.UC;
 using ARC.Forms.UIHelpers;
 using ARC.Scripting;

@@ -1,6 +1,5 @@
 using ARC.Config;
 using ARC.Forms.UIHelpers;
-using ARC.Utility;
 using Xamarin.Forms;
 
 namespace ARC.Forms.CameraSettings

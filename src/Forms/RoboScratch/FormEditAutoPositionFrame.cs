@@ -114,7 +114,7 @@ namespace ARC.Forms.RoboScratch
 
                 // The selector's Name is its index as text; b_OnValueChanged parses it back to
                 // find the position slot.
-                var ucServoPositionSelector = new UC.UCServoPositionSelector(i.ToString(), port, Color.Silver, Color.Black);
+                var ucServoPositionSelector = new ARC.Forms.UC.UCServoPositionSelector(i.ToString(), port, Color.Silver, Color.Black);
 
                 ucServoPositionSelector.Value = _autoPositionFrame.Positions[i];
 
@@ -150,7 +150,7 @@ namespace ARC.Forms.RoboScratch
                 _modified = true;
             }
 
-            UC.UCServoPositionSelector tb = (UC.UCServoPositionSelector)sender;
+            ARC.Forms.UC.UCServoPositionSelector tb = (ARC.Forms.UC.UCServoPositionSelector)sender;
 
             int i = Convert.ToInt32(tb.Name);
             // Updates the in-memory frame in place; no save or robot move happens here.

@@ -506,8 +506,8 @@ namespace ARC.Forms.RoboScratch
             // is disabled and tracking scripts are switched back on after each run.
             foreach (ConfigurationFormV2 c in FormMainMenu.GetConfigurationFormByType("CameraDevice"))
             {
-                _executor.StartScriptBlocking(new Config.Sub.Reusable.ScriptDefinition("", "", string.Format("controlCommand(\"{0}\", \"CameraDisableTracking\");", c.Title)));
-                _executor.StartScriptBlocking(new Config.Sub.Reusable.ScriptDefinition("", "", string.Format("controlCommand(\"{0}\", \"CameraUseTrackingScripts\", true);", c.Title)));
+                _executor.StartScriptBlocking(new ARC.Config.Sub.Reusable.ScriptDefinition("", "", string.Format("controlCommand(\"{0}\", \"CameraDisableTracking\");", c.Title)));
+                _executor.StartScriptBlocking(new ARC.Config.Sub.Reusable.ScriptDefinition("", "", string.Format("controlCommand(\"{0}\", \"CameraUseTrackingScripts\", true);", c.Title)));
             }
         }
 
@@ -523,7 +523,7 @@ namespace ARC.Forms.RoboScratch
 
                 // This call blocks the scheduler's thread until the script finishes. Because of
                 // that, "Wait" blocks really hold up the following steps.
-                _executor.StartScriptBlocking(new Config.Sub.Reusable.ScriptDefinition("", "", o.ToString()));
+                _executor.StartScriptBlocking(new ARC.Config.Sub.Reusable.ScriptDefinition("", "", o.ToString()));
 
                 // The index is incremented after the blocking script returns. redrawConnectors,
                 // called before the script, therefore highlights the step about to run. This

@@ -67,7 +67,7 @@ namespace ARC.Forms.UC
 
             GestureRecognizers.Add(new TapGestureRecognizer()
             {
-                Command = new Command(async () =>
+                Command = new Xamarin.Forms.Command(async () =>
                 {
                     await ButtonCSharp_Click();
                 })

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ARC.Forms.UC.UCEZB;
 using Xamarin.Forms;
 
 namespace ARC.Forms.UC

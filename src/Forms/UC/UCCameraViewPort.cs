@@ -51,7 +51,7 @@ namespace ARC.Forms.UC
 
             GestureRecognizers.Add(new TapGestureRecognizer()
             {
-                Command = new Command(() => Click())
+                Command = new Xamarin.Forms.Command(() => Click())
             });
 
             Name = name;
@@ -387,19 +387,19 @@ namespace ARC.Forms.UC
                                 // but starts the other property.
                                 if (objectLocation.Glyph == ObjectLocation.GlyphEnum.Glyph_1 && _cf.CameraDevice.CameraScriptGlyph1 != string.Empty)
                                 {
-                                    ScriptManager.GetExecutor(_cf.Title).StartScriptASync(_cf.CameraDevice.ScriptGlyph1);
+                                    ARC.Scripting.ScriptManager.GetExecutor(_cf.Title).StartScriptASync(_cf.CameraDevice.ScriptGlyph1);
                                 }
                                 else if (objectLocation.Glyph == ObjectLocation.GlyphEnum.Glyph_2 && _cf.CameraDevice.CameraScriptGlyph2 != string.Empty)
                                 {
-                                    ScriptManager.GetExecutor(_cf.Title).StartScriptASync(_cf.CameraDevice.ScriptGlyph2);
+                                    ARC.Scripting.ScriptManager.GetExecutor(_cf.Title).StartScriptASync(_cf.CameraDevice.ScriptGlyph2);
                                 }
                                 else if (objectLocation.Glyph == ObjectLocation.GlyphEnum.Glyph_3 && _cf.CameraDevice.CameraScriptGlyph3 != string.Empty)
                                 {
-                                    ScriptManager.GetExecutor(_cf.Title).StartScriptASync(_cf.CameraDevice.ScriptGlyph3);
+                                    ARC.Scripting.ScriptManager.GetExecutor(_cf.Title).StartScriptASync(_cf.CameraDevice.ScriptGlyph3);
                                 }
                                 else if (objectLocation.Glyph == ObjectLocation.GlyphEnum.Glyph_4 && _cf.CameraDevice.CameraScriptGlyph4 != string.Empty)
                                 {
-                                    ScriptManager.GetExecutor(_cf.Title).StartScriptASync(_cf.CameraDevice.ScriptGlyph4);
+                                    ARC.Scripting.ScriptManager.GetExecutor(_cf.Title).StartScriptASync(_cf.CameraDevice.ScriptGlyph4);
                                 }
                             }
                         }
@@ -447,7 +447,7 @@ namespace ARC.Forms.UC
                             OnTrackingStatus?.Invoke(_currentlyTracking);
                             if (_cf.CameraDevice.CameraScriptObjectLost != string.Empty &&
                                 _cf.CameraDevice.CameraUseTrackingScripts)
-                                ScriptManager.GetExecutor(_cf.Title)
+                                ARC.Scripting.ScriptManager.GetExecutor(_cf.Title)
                                     .StartScriptASync(_cf.CameraDevice.ScriptObjectLost);
                         }
                     }
@@ -473,7 +473,7 @@ namespace ARC.Forms.UC
                                 OnTrackingStatus?.Invoke(_currentlyTracking);
                                 if (_cf.CameraDevice.CameraScriptObjectFound != string.Empty &&
                                     _cf.CameraDevice.CameraUseTrackingScripts)
-                                    ScriptManager.GetExecutor(_cf.Title)
+                                    ARC.Scripting.ScriptManager.GetExecutor(_cf.Title)
                                         .StartScriptASync(_cf.CameraDevice.ScriptObjectFound);
                             }
                         }

@@ -39,13 +39,13 @@ namespace ARC.Forms.UC
                 // Maps distance past the dead zone onto 0..MaxSpeed for one side only. With
                 // Sensitivity 0.1 and MaxSpeed 255, an X of 0.55 gives a left speed of about 127.
                 if (Position_X > 0)
-                    leftSpeed = (int)Functions.RemapScalar(Position_X, _cfg.Sensitivity, 1.0f, 0.0f, _cfg.MaxSpeed);
+                    leftSpeed = (int)Functions.RemapScalar(Position_X, (float)_cfg.Sensitivity, 1.0f, 0.0f, _cfg.MaxSpeed);
                 else
-                    rightSpeed = (int)Functions.RemapScalar(Position_X, -_cfg.Sensitivity, -1.0f, 0.0f, _cfg.MaxSpeed);
+                    rightSpeed = (int)Functions.RemapScalar(Position_X, -(float)_cfg.Sensitivity, -1.0f, 0.0f, _cfg.MaxSpeed);
                 if (Position_Y < 0)
-                    totalSpeed = (int)Functions.RemapScalar(Position_Y, -_cfg.Sensitivity, -1f, 0f, _cfg.MaxSpeed);
+                    totalSpeed = (int)Functions.RemapScalar(Position_Y, -(float)_cfg.Sensitivity, -1f, 0f, _cfg.MaxSpeed);
                 else
-                    totalSpeed = (int)Functions.RemapScalar(Position_Y, _cfg.Sensitivity, 1f, 0f, _cfg.MaxSpeed);
+                    totalSpeed = (int)Functions.RemapScalar(Position_Y, (float)_cfg.Sensitivity, 1f, 0f, _cfg.MaxSpeed);
             }
             else
             {
@@ -53,7 +53,7 @@ namespace ARC.Forms.UC
                 rightSpeed = _cfg.MaxSpeed;
             }
 
-            if (Position_Y > _cfg.Sensitivity)
+            if (Position_Y > (float)_cfg.Sensitivity)
             {
                 if (_cfg.SpeedControlEnabled)
                 {
@@ -68,7 +68,7 @@ namespace ARC.Forms.UC
                 else
                     TALBERELManager.MovementManager.GoReverse();
             }
-            else if (Position_Y < -_cfg.Sensitivity)
+            else if (Position_Y < -(float)_cfg.Sensitivity)
             {
                 if (_cfg.SpeedControlEnabled)
                 {
@@ -79,21 +79,21 @@ namespace ARC.Forms.UC
                 else
                     TALBERELManager.MovementManager.GoForward();
             }
-            else if (Position_X > _cfg.Sensitivity && !_cfg.DisableLeftRight)
+            else if (Position_X > (float)_cfg.Sensitivity && !_cfg.DisableLeftRight)
             {
                 if (_cfg.SpeedControlEnabled)
                     TALBERELManager.MovementManager.GoRight((byte)(leftSpeed));
                 else
                     TALBERELManager.MovementManager.GoRight();
             }
-            else if (Position_X < -_cfg.Sensitivity && !_cfg.DisableLeftRight)
+            else if (Position_X < -(float)_cfg.Sensitivity && !_cfg.DisableLeftRight)
             {
                 if (_cfg.SpeedControlEnabled)
                     TALBERELManager.MovementManager.GoLeft((byte)(rightSpeed));
                 else
                     TALBERELManager.MovementManager.GoLeft();
             }
-            else if (Position_X > -_cfg.Sensitivity && Position_X < _cfg.Sensitivity && Position_Y > -_cfg.Sensitivity && Position_Y < _cfg.Sensitivity)
+            else if (Position_X > -(float)_cfg.Sensitivity && Position_X < (float)_cfg.Sensitivity && Position_Y > -(float)_cfg.Sensitivity && Position_Y < (float)_cfg.Sensitivity)
             {
                 TALBERELManager.MovementManager.GoStop();
             }

@@ -8,7 +8,7 @@ namespace ARC.Forms.UIHelpers
     public class UILabel:Xamarin.Forms.Label
     {
 
-        public UILabel(string txt,NamedSize size)
+        public UILabel(string txt,NamedSize size = NamedSize.Default)
         {
             this.Text = txt;
             this.TextColor = Color.White;

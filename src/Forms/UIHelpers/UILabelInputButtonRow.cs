@@ -1,3 +1,5 @@
+using Xamarin.Forms;
+
 namespace ARC.Forms.UIHelpers
 {
     /// <summary>

@@ -1,3 +1,5 @@
+using Xamarin.Forms;
+
 namespace ARC.Forms.UIHelpers
 {
     /// <summary>
@@ -8,7 +10,7 @@ namespace ARC.Forms.UIHelpers
         UITextBox _textBox = null;
         UILabel _lbl = null;
 
-        public UILabelInputRow(string labelTxt, string defaultText,Xamarin.Forms.Keyboard keyboard,Xamarin.Forms.NamedSize size)
+        public UILabelInputRow(string labelTxt, string defaultText,Xamarin.Forms.Keyboard keyboard,Xamarin.Forms.NamedSize size = Xamarin.Forms.NamedSize.Default)
         {
             Orientation = Xamarin.Forms.StackOrientation.Horizontal;
 

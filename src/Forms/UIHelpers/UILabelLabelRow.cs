@@ -11,7 +11,7 @@ namespace ARC.Forms.UIHelpers
         UILabel _lblValue = null;
         UILabel _lblTitle = null;
 
-        public UILabelLabelRow(string labelTxt, string defaultText, Xamarin.Forms.NamedSize size)
+        public UILabelLabelRow(string labelTxt, string defaultText, Xamarin.Forms.NamedSize size = Xamarin.Forms.NamedSize.Default)
         {
             Orientation = Xamarin.Forms.StackOrientation.Horizontal;
             

@@ -11,7 +11,7 @@ namespace ARC.Forms.UIHelpers
         UILabel _lbl = null;
         UIPicker _picker = null;
 
-        public UILabelPickerRow(string labelTxt, Xamarin.Forms.NamedSize size)
+        public UILabelPickerRow(string labelTxt, Xamarin.Forms.NamedSize size = Xamarin.Forms.NamedSize.Default)
         {
             Orientation = Xamarin.Forms.StackOrientation.Horizontal;
             this.HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;

@@ -11,7 +11,7 @@ namespace ARC.Forms.UIHelpers
         UILabel _lbl = null;
         Slider _slider = null;
 
-        public UILabelSliderRow(string labelTxt, Xamarin.Forms.NamedSize size)
+        public UILabelSliderRow(string labelTxt, Xamarin.Forms.NamedSize size = Xamarin.Forms.NamedSize.Default)
         {
             Orientation = Xamarin.Forms.StackOrientation.Horizontal;
             this.HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand;

@@ -10,7 +10,7 @@ namespace ARC.Forms.UIHelpers
         UILabel _lbl = null;
         Xamarin.Forms.Switch _switch = null;
 
-        public UILabelSwitchRow(string labelTxt,bool defaultPosition,Xamarin.Forms.NamedSize size)
+        public UILabelSwitchRow(string labelTxt,bool defaultPosition,Xamarin.Forms.NamedSize size = Xamarin.Forms.NamedSize.Default)
         {
            
 

@@ -78,7 +78,7 @@ namespace ARC.Services.AutoPosition
         /// Any connect or disconnect forces the next action to snap to its first frame, because
         /// current servo positions are unknown.
         /// </summary>
-        private void TALBERELManager_OnConnectionChange(TALBEREL talberel, bool isConnected)
+        private void TALBERELManager_OnConnectionChange(TALBEREL.TALBEREL talberel, bool isConnected)
         {
             _requiresInit = true;
         }

@@ -14,7 +14,6 @@ using ARC.Forms.RoboScratch.Utility;
 using ARC.Forms.UIHelpers;
 using ARC.Services.AutoPosition;
 using ARC.Forms.RoboScratch;
-using TALBEREL.Servo;
 
 namespace ARC.Forms.RoboScratch.UC
 {
