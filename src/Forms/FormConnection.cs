@@ -356,9 +356,9 @@ namespace ARC.Forms
         {
             if (windowCommand.Equals(ControlCommands.ConnectAll, StringComparison.OrdinalIgnoreCase) || windowCommand.Equals(ControlCommands.Connect0, StringComparison.OrdinalIgnoreCase))
             {
-                // Script commands always use this fixed address, whatever is entered on the
-                // screen.
-                if (!ConnectAndInit("192.168.1.1"))
+                // Script commands always use the address of the BoardAddress setting (by default
+                // 192.168.1.1), whatever is entered on the screen.
+                if (!ConnectAndInit(Common.GetRegistryEntry(Constants.RegistryKeys.BoardAddress, "192.168.1.1")))
                 {
                     TALBERELManager.Log("Unable to connect to EZ-B v4");
                 }

@@ -142,7 +142,7 @@ namespace ARC.Forms
                 Device.BeginInvokeOnMainThread(() => _lblDownloading.Text = string.Format("Downloading... ({0:###,###,###} Bytes)", _pd.FileSize));
 
                 // form our webservice path
-                var path = string.Format("https://admin.cloudservice.example/WS/GetAppV2.aspx?authGuid={0}&fileId={1}", WebUtility.UrlEncode(_authGuid), _pd.Id);
+                var path = string.Format("{0}/WS/GetAppV2.aspx?authGuid={1}&fileId={2}", Common.GetRegistryEntry(Constants.RegistryKeys.CloudAddress, "https://admin.cloudservice.example"), WebUtility.UrlEncode(_authGuid), _pd.Id);
 
                 // form our request
                 var webRequest = System.Net.WebRequest.Create(path);

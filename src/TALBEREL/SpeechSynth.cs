@@ -4,13 +4,10 @@ using System.Threading;
 using Android.OS;
 using Android.App;
 using Android.Runtime;
-using Android.Speech;
 using Android.Speech.Tts;
-using Android.Media;
 using Java.Util;
 using System.Collections.Concurrent;
 using System.IO;
-using Java.Security;
 using Android.Content;
 
 namespace TALBEREL

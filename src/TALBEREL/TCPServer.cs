@@ -130,14 +130,14 @@ namespace TALBEREL
         /// Returns an array of TCP CLient connections 
         /// </summary>
         /// <returns></returns>
-        public TALBEREL.Classes.TCPServerClient[] GetConnectedClients()
+        public Classes.TCPServerClient[] GetConnectedClients()
         {
-            var clientsToReturn = new System.Collections.Generic.List<TALBEREL.Classes.TCPServerClient>();
+            var clientsToReturn = new System.Collections.Generic.List<Classes.TCPServerClient>();
             for (var i = 0; i < _tcpClientList.Length; i++)
             {
                 if (_tcpClientList[i] != null && _tcpClientList[i].Connected)
                 {
-                    clientsToReturn.Add(new TALBEREL.Classes.TCPServerClient(((System.Net.IPEndPoint)_tcpClientList[i].Client.RemoteEndPoint).Address.ToString(), ((System.Net.IPEndPoint)_tcpClientList[i].Client.RemoteEndPoint).Port, i));
+                    clientsToReturn.Add(new Classes.TCPServerClient(((System.Net.IPEndPoint)_tcpClientList[i].Client.RemoteEndPoint).Address.ToString(), ((System.Net.IPEndPoint)_tcpClientList[i].Client.RemoteEndPoint).Port, i));
                 }
             }
             return clientsToReturn.ToArray();

@@ -127,7 +127,7 @@ namespace ARC.Forms.UC
         {
             try
             {
-                string url = string.Format("https://admin.tortarex.com/WS/GetAppV2.aspx?authGuid={0}&fileId={1}",
+                string url = string.Format("{0}/WS/GetAppV2.aspx?authGuid={1}&fileId={2}", Common.GetRegistryEntry(Constants.RegistryKeys.CloudAddress, "https://admin.tortarex.com"),
                     System.Net.WebUtility.UrlEncode(_authGuid), FileId);
 
                 System.Net.WebRequest request = System.Net.WebRequest.Create(url);

@@ -96,10 +96,10 @@ namespace ARC.Forms.UC
             if (_bitmapButton == null)
                 return;
 
-            var drawposition = new Rect(0, 0, _bitmapButton.Width, _bitmapButton.Height);
+            var drawposition = new Android.Graphics.Rect(0, 0, _bitmapButton.Width, _bitmapButton.Height);
             // Destination is the knob size in dp converted to pixels, so the bitmap is scaled to
             // that size whatever its own pixel size.
-            var tmp = new Rect(_btnX, _btnY, _btnX + (int)((float)Element._ImageButtonWidth * Resources.DisplayMetrics.Density), _btnY + (int)((float)Element._ImageButtonHeight * Resources.DisplayMetrics.Density));
+            var tmp = new Android.Graphics.Rect(_btnX, _btnY, _btnX + (int)((float)Element._ImageButtonWidth * Resources.DisplayMetrics.Density), _btnY + (int)((float)Element._ImageButtonHeight * Resources.DisplayMetrics.Density));
             canvas.DrawBitmap(_bitmapButton, drawposition, tmp, null);
         }
 

@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Web.Services;
 using System.Drawing;
 using System.Threading;
 using TALBEREL;
 using System.Linq;
-using ARC.ExpressionEvaluation;
+using ExpressionEvaluation;
 using ARC.Forms;
 
 namespace ARC.Scripting.EZScript

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using ARC.Scripting.JavaScript.Helpers;
 using System.Collections.Generic;
-using ARC.Model;
 using Jint;
 using Jint.Native;
 using System.Diagnostics;
@@ -66,7 +65,7 @@ namespace ARC.Scripting.JavaScript
             _ts = new TALBEREL.EZTaskScheduler(CompilerName, true);
             _ts.OnEventToRun += _ts_OnEventToRun;
             // AllowClr lets scripts reach .NET types.
-            JintEngine = new Engine(cfg => cfg.AllowClr());
+            JintEngine = Engine.CreateCancellable(cfg => cfg.AllowClr());
             _adc = new ADC(this);
             _audio = new Audio(this);
             _digital = new Digital(this);

@@ -13,7 +13,6 @@ using Android.Graphics;
 using Android.OS;
 using Android.Widget;
 using Android.Views;
-using ARC.Mathematics;
 
 namespace ARC.Forms.RoboScratch.UC
 {

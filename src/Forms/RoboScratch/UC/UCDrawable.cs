@@ -134,7 +134,7 @@ namespace ARC.Forms.RoboScratch.UC
             }
             catch (System.Exception ex)
             {
-                ARC.Utility.TALBERELManager.Log("Drawable Renderer Error: {0}", ex);
+                ARC.TALBERELManager.Log("Drawable Renderer Error: {0}", ex);
             }
         }
     }

@@ -25,7 +25,7 @@ namespace ARC.Scripting.JavaScript.Helpers
 
         public void Set(int port, bool value, int talberelIndex)
         {
-            TALBERELManager.EZBs[talberelIndex].Digital.SetDigitalPort((TALBEREL.Digital.DigitalPortEnum)port, value);
+            TALBERELManager.EZBs[talberelIndex].Digital.SetDigitalPort((global::TALBEREL.Digital.DigitalPortEnum)port, value);
         }
 
         public bool Get(int port)
@@ -35,7 +35,7 @@ namespace ARC.Scripting.JavaScript.Helpers
 
         public bool Get(int port, int talberelIndex)
         {
-            return TALBERELManager.EZBs[talberelIndex].Digital.GetDigitalPort((TALBEREL.Digital.DigitalPortEnum)port);
+            return TALBERELManager.EZBs[talberelIndex].Digital.GetDigitalPort((global::TALBEREL.Digital.DigitalPortEnum)port);
         }
 
         public bool SetRandom(int port)
@@ -97,7 +97,7 @@ namespace ARC.Scripting.JavaScript.Helpers
             // cancellation.
             while (Engine != null && Engine.CancelRequested == false)
             {
-                if (TALBERELManager.EZBs[talberelIndex].Digital.GetDigitalPort((TALBEREL.Digital.DigitalPortEnum)port) == valueToWaitFor)
+                if (TALBERELManager.EZBs[talberelIndex].Digital.GetDigitalPort((global::TALBEREL.Digital.DigitalPortEnum)port) == valueToWaitFor)
                 {
                     return;
                 }

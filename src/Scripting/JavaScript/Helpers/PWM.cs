@@ -25,7 +25,7 @@ namespace ARC.Scripting.JavaScript.Helpers
 
         public void Set(int port, int dutyCycle, int talberelIndex)
         {
-            TALBERELManager.EZBs[talberelIndex].PWM.SetPWM((TALBEREL.Digital.DigitalPortEnum)port, (int)dutyCycle);
+            TALBERELManager.EZBs[talberelIndex].PWM.SetPWM((global::TALBEREL.Digital.DigitalPortEnum)port, (int)dutyCycle);
         }
 
         public int Get(int port)
@@ -35,7 +35,7 @@ namespace ARC.Scripting.JavaScript.Helpers
 
         public int Get(int port, int talberelIndex)
         {
-            return TALBERELManager.EZBs[talberelIndex].PWM.GetPWM((TALBEREL.Digital.DigitalPortEnum)port);
+            return TALBERELManager.EZBs[talberelIndex].PWM.GetPWM((global::TALBEREL.Digital.DigitalPortEnum)port);
         }
 
         public int SetRandom(int port, int lowCycle, int highCycle)

@@ -24,7 +24,7 @@ namespace ARC.Scripting.JavaScript.Helpers
         public int Get(int triggerPort, int echoPort, int talberelIndex)
         {
             // Reading is in whatever units the SDK's HC_SR04 returns.
-            return TALBERELManager.EZBs[talberelIndex].HC_SR04.GetValue((TALBEREL.Digital.DigitalPortEnum)triggerPort, (TALBEREL.Digital.DigitalPortEnum)echoPort);
+            return TALBERELManager.EZBs[talberelIndex].HC_SR04.GetValue((global::TALBEREL.Digital.DigitalPortEnum)triggerPort, (global::TALBEREL.Digital.DigitalPortEnum)echoPort);
         }
 
         public int WaitForBetween(int triggerPort, int echoPort, int low, int high)

@@ -24,7 +24,7 @@ namespace ARC.Scripting.JavaScript.Helpers
 
         public void SetPosition(int port, int position, int talberelIndex)
         {
-            TALBERELManager.EZBs[talberelIndex].Servo.SetServoPosition((TALBEREL.Servo.ServoPortEnum)port, (int)position);
+            TALBERELManager.EZBs[talberelIndex].Servo.SetServoPosition((global::TALBEREL.Servo.ServoPortEnum)port, (int)position);
         }
 
         public int GetPosition(int port)
@@ -36,7 +36,7 @@ namespace ARC.Scripting.JavaScript.Helpers
         {
             // Returns the last position set as the SDK reports it; use GetPositionRealtime to read
             // the live value.
-            return TALBERELManager.EZBs[talberelIndex].Servo.GetServoPosition((TALBEREL.Servo.ServoPortEnum)port);
+            return TALBERELManager.EZBs[talberelIndex].Servo.GetServoPosition((global::TALBEREL.Servo.ServoPortEnum)port);
         }
 
         public int GetPositionRealtime(int port)
@@ -46,7 +46,7 @@ namespace ARC.Scripting.JavaScript.Helpers
 
         public int GetPositionRealtime(int port, int talberelIndex)
         {
-            return TALBERELManager.EZBs[talberelIndex].Servo.GetServoPositionRealtime((TALBEREL.Servo.ServoPortEnum)port);
+            return TALBERELManager.EZBs[talberelIndex].Servo.GetServoPositionRealtime((global::TALBEREL.Servo.ServoPortEnum)port);
         }
 
         public void SetMinPositionLimit(int port, int position)
@@ -56,7 +56,7 @@ namespace ARC.Scripting.JavaScript.Helpers
 
         public void SetMinPositionLimit(int port, int position, int talberelIndex)
         {
-            TALBERELManager.EZBs[talberelIndex].Servo.SetServoMin((TALBEREL.Servo.ServoPortEnum)port, position);
+            TALBERELManager.EZBs[talberelIndex].Servo.SetServoMin((global::TALBEREL.Servo.ServoPortEnum)port, position);
         }
 
         public void SetMaxPositionLimit(int port, int position)
@@ -66,7 +66,7 @@ namespace ARC.Scripting.JavaScript.Helpers
 
         public void SetMaxPositionLimit(int port, int position, int talberelIndex)
         {
-            TALBERELManager.EZBs[talberelIndex].Servo.SetServoMax((TALBEREL.Servo.ServoPortEnum)port, position);
+            TALBERELManager.EZBs[talberelIndex].Servo.SetServoMax((global::TALBEREL.Servo.ServoPortEnum)port, position);
         }
 
         public void SetSpeed(int port, int speed)
@@ -76,7 +76,7 @@ namespace ARC.Scripting.JavaScript.Helpers
 
         public void SetSpeed(int port, int speed, int talberelIndex)
         {
-            TALBERELManager.EZBs[talberelIndex].Servo.SetServoSpeed((TALBEREL.Servo.ServoPortEnum)port, speed);
+            TALBERELManager.EZBs[talberelIndex].Servo.SetServoSpeed((global::TALBEREL.Servo.ServoPortEnum)port, speed);
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace ARC.Scripting.JavaScript.Helpers
 
         public int GetSpeed(int port, int speed, int talberelIndex)
         {
-            return TALBERELManager.EZBs[talberelIndex].Servo.GetServoSpeed((TALBEREL.Servo.ServoPortEnum)port);
+            return TALBERELManager.EZBs[talberelIndex].Servo.GetServoSpeed((global::TALBEREL.Servo.ServoPortEnum)port);
         }
 
         public int SetPositionRandom(int servo, int lowSpeed, int highSpeed)
@@ -141,7 +141,7 @@ namespace ARC.Scripting.JavaScript.Helpers
 
         public void Release(int port, int talberelIndex)
         {
-            TALBERELManager.EZBs[talberelIndex].Servo.ReleaseServo((TALBEREL.Servo.ServoPortEnum)port);
+            TALBERELManager.EZBs[talberelIndex].Servo.ReleaseServo((global::TALBEREL.Servo.ServoPortEnum)port);
         }
 
         public void ReleaseAll()

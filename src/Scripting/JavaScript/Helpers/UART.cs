@@ -265,7 +265,7 @@ namespace ARC.Scripting.JavaScript.Helpers
         {
             // The int port is cast straight to DigitalPortEnum without any range check, and the
             // int baud is turned into the controller's baud type by GetBaudRate before sending.
-            TALBERELManager.EZBs[talberelIndex].Uart.SendSerial((TALBEREL.Digital.DigitalPortEnum)port, Scripting.EZScript.Helper.GetBaudRate(baud), @byte);
+            TALBERELManager.EZBs[talberelIndex].Uart.SendSerial((global::TALBEREL.Digital.DigitalPortEnum)port, Scripting.EZScript.Helper.GetBaudRate(baud), @byte);
         }
 
         /// <summary>
@@ -292,7 +292,7 @@ namespace ARC.Scripting.JavaScript.Helpers
         {
             // Unlike the hardware UART writes, this sends through a digital port at a baud chosen
             // on every call, so no init step is needed first.
-            TALBERELManager.EZBs[talberelIndex].Uart.SendSerial((TALBEREL.Digital.DigitalPortEnum)port, Scripting.EZScript.Helper.GetBaudRate(baud), byteArray);
+            TALBERELManager.EZBs[talberelIndex].Uart.SendSerial((global::TALBEREL.Digital.DigitalPortEnum)port, Scripting.EZScript.Helper.GetBaudRate(baud), byteArray);
         }
 
         /// <summary>
@@ -319,7 +319,7 @@ namespace ARC.Scripting.JavaScript.Helpers
         {
             // Encodes the string as ASCII the same way HardwareUartWriteString does, then sends it
             // through the digital port.
-            TALBERELManager.EZBs[talberelIndex].Uart.SendSerial((TALBEREL.Digital.DigitalPortEnum)port, Scripting.EZScript.Helper.GetBaudRate(baud), Encoding.ASCII.GetBytes(str));
+            TALBERELManager.EZBs[talberelIndex].Uart.SendSerial((global::TALBEREL.Digital.DigitalPortEnum)port, Scripting.EZScript.Helper.GetBaudRate(baud), Encoding.ASCII.GetBytes(str));
         }
     }
 }

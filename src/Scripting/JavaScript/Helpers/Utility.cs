@@ -32,7 +32,7 @@ namespace ARC.Scripting.JavaScript.Helpers
         {
             // bitPosition counts from the lowest bit; for example, GetBit(5, 2) checks the 4s bit
             // of binary 101.
-            return TALBEREL.Functions.IsBitSet(value, bitPosition);
+            return global::TALBEREL.Functions.IsBitSet(value, bitPosition);
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace ARC.Scripting.JavaScript.Helpers
         {
             // Arguments run from the highest bit to the lowest, so
             // SetBits(false,false,false,false,false,true,false,true) gives 5.
-            return TALBEREL.Functions.ToByteFromBinary(b7, b6, b5, b4, b3, b2, b1, b0);
+            return global::TALBEREL.Functions.ToByteFromBinary(b7, b6, b5, b4, b3, b2, b1, b0);
         }
 
         /// <summary>
@@ -185,7 +185,7 @@ namespace ARC.Scripting.JavaScript.Helpers
         public double Map(double input, double inputMin, double inputMax, double outputMin, double outputMax)
         {
             // Linear rescale; for example, Map(5, 0, 10, 0, 100) gives 50.
-            return TALBEREL.Functions.RemapScalar(input, inputMin, inputMax, outputMin, outputMax);
+            return global::TALBEREL.Functions.RemapScalar(input, inputMin, inputMax, outputMin, outputMax);
         }
 
         /// <summary>
