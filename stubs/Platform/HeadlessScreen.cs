@@ -14,7 +14,6 @@ using Android.Content;
 using Android.Views;
 using Android.Widget;
 using Xamarin.Forms.Internals;
-using Application = Xamarin.Forms.Application;
 using AView = Android.Views.View;
 using Resources = Android.Content.Res.Resources;
 

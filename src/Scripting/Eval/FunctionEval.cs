@@ -144,9 +144,12 @@ namespace ExpressionEvaluation
             return Helper.DecodeEscape(o);
         }
 
+        /// <summary>
+        /// Text with spaces around it stays text, so "a " + 1 + 2 joins rather than adds.
+        /// </summary>
         internal static bool IsNum(object o)
         {
-            return o is decimal || Common.IsNumeric(o);
+            return o is decimal || o is string s && s.Trim() == s && Common.IsNumeric(s);
         }
 
         internal static decimal Num(object o)

@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using ARC;
+using Board;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ARC.Tests
+{
+    /// <summary>
+    /// The board stand-in on a free loopback port, with board 0 of TALBERELManager connected to it.
+    /// </summary>
+    public sealed class TestBoard : IDisposable
+    {
+        public readonly BoardServer Server;
+        public readonly int Port;
+        readonly ConcurrentQueue<string> _printed = new ConcurrentQueue<string>();
+
+        public TestBoard(bool connect = true)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            Server = new BoardServer(Port) { Output = _printed.Enqueue };
+            Server.Start();
+
+            if (TALBERELManager.EZBs == null)
+                TALBERELManager.Initalize();
+
+            if (connect)
+                TALBERELManager.EZBs[0].Connect("127.0.0.1:" + Port);
+        }
+
+        public string Address => "127.0.0.1:" + Port;
+
+        /// <summary>
+        /// Waits until the board has printed the line.
+        /// </summary>
+        public void Printed(string line)
+        {
+            Assert.True(SpinWait.SpinUntil(() => _printed.Contains(line), 5000), "the board did not print: " + line + "\nit printed: " + string.Join(" | ", _printed));
+        }
+
+        public void Dispose()
+        {
+            TALBERELManager.EZBs[0].Disconnect();
+            Server.Stop();
+        }
+    }
+}
