@@ -71,7 +71,7 @@ namespace ARC.Forms
             var iconBack = new Image();
             iconBack.VerticalOptions = LayoutOptions.Start;
             iconBack.HorizontalOptions = LayoutOptions.Start;
-            iconBack.Source = ImageSource.FromResource("ARC.backIcon.png", (System.Type)null);
+            iconBack.Source = ImageSource.FromResource("ARC.backIcon.png", (System.Reflection.Assembly)null);
             iconBack.Aspect = Aspect.Fill;
             iconBack.IsOpaque = true;
             iconBack.Opacity = 0.7d;

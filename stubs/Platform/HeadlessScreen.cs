@@ -401,6 +401,25 @@ namespace Xamarin.Forms.Platform.Android
 
         static string Quote(string s) => s == null ? "\"\"" : "\"" + s.Trim().Replace("\r", "").Replace("\n", "\\n") + "\"";
 
+        /// <summary>The file or resource an image shows, so the user can tell image buttons apart.</summary>
+        static string SourceName(ImageSource source) => source switch
+        {
+            FileImageSource f => " " + Quote(f.File),
+            StreamImageSource st when ClosureString(st.Stream, 2) is string name => " " + Quote(name),
+            _ => ""
+        };
+
+        /// <summary>FromResource keeps the resource name in the closures that open the stream.</summary>
+        static string ClosureString(Delegate d, int depth)
+        {
+            foreach (var field in depth == 0 ? new FieldInfo[0] : d?.Target?.GetType().GetFields() ?? new FieldInfo[0])
+                if (field.GetValue(d.Target) is string s)
+                    return s;
+                else if (field.GetValue(d.Target) is Delegate inner && ClosureString(inner, depth - 1) is string name)
+                    return name;
+            return null;
+        }
+
         static string Number(double v) => v.ToString("0.###", CultureInfo.InvariantCulture);
 
         string Describe(Element element)
@@ -408,14 +427,14 @@ namespace Xamarin.Forms.Platform.Android
             string d = element switch
             {
                 Button b => "button " + Quote(b.Text),
-                ImageButton => "button (image)",
+                ImageButton ib => "button (image" + SourceName(ib.Source) + ")",
                 Label l => "label " + Quote(l.FormattedText?.ToString() ?? l.Text),
                 Entry e => "entry " + Quote(e.Text) + (string.IsNullOrEmpty(e.Text) && !string.IsNullOrEmpty(e.Placeholder) ? " placeholder " + Quote(e.Placeholder) : ""),
                 Editor e => "editor " + Quote(e.Text),
                 Switch s => "switch " + (s.IsToggled ? "on" : "off"),
                 Slider s => "slider " + Number(s.Value) + " (" + Number(s.Minimum) + ".." + Number(s.Maximum) + ")",
                 Picker p => "picker " + Quote(p.SelectedItem?.ToString()) + " [" + string.Join(" | ", p.Items.Select((item, i) => i + " " + item)) + "]",
-                Image i => "image" + (i.Source is FileImageSource f ? " " + Quote(f.File) : ""),
+                Image i => "image" + SourceName(i.Source),
                 _ => null
             };
             if (element is VisualElement visual && _renderers.TryGetValue(visual, out var renderer))
