@@ -433,7 +433,7 @@ namespace Xamarin.Forms.Platform.Android
                 Editor e => "editor " + Quote(e.Text),
                 Switch s => "switch " + (s.IsToggled ? "on" : "off"),
                 Slider s => "slider " + Number(s.Value) + " (" + Number(s.Minimum) + ".." + Number(s.Maximum) + ")",
-                Picker p => "picker " + Quote(p.SelectedItem?.ToString()) + " [" + string.Join(" | ", p.Items.Select((item, i) => i + " " + item)) + "]",
+                Picker p => "picker " + Quote(p.SelectedItem?.ToString()) + " [" + string.Join(" | ", p.Items.Take(8).Select((item, i) => i + " " + item)) + (p.Items.Count > 8 ? " | ... " + (p.Items.Count - 1) + " " + p.Items[p.Items.Count - 1] : "") + "]",
                 Image i => "image" + SourceName(i.Source),
                 _ => null
             };

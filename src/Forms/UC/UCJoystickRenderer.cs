@@ -8,6 +8,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using static ARC.Forms.UC.UCJoystick;
 
+[assembly: ExportRenderer(typeof(UCJoystick), typeof(UCJoystickRenderer))]
 namespace ARC.Forms.UC
 {
     public class UCJoystickRenderer : ViewRenderer<UCJoystick, Android.Widget.ImageView>

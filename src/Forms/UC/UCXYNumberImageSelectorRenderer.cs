@@ -6,6 +6,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(UCXYNumberImageSelector), typeof(UCXYNumberImageSelectorRenderer))]
 namespace ARC.Forms.UC
 {
     public class UCXYNumberImageSelectorRenderer : ViewRenderer<UCXYNumberImageSelector, Android.Widget.ImageView>

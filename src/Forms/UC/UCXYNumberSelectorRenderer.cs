@@ -7,6 +7,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(UCXYNumberSelector), typeof(UCXYNumberSelectorRenderer))]
 namespace ARC.Forms.UC
 {
     public class UCXYNumberSelectorRenderer : ViewRenderer<UCXYNumberSelector, TextView>

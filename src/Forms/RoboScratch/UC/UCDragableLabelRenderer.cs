@@ -14,6 +14,7 @@ using Android.OS;
 using Android.Widget;
 using Android.Views;
 
+[assembly: ExportRenderer(typeof(UCDragableLabel), typeof(UCDragableLabelRenderer))]
 namespace ARC.Forms.RoboScratch.UC
 {
     /// <summary>

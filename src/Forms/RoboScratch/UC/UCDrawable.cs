@@ -3,6 +3,7 @@ using ARC.Forms.RoboScratch.Utility;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(ARC.Forms.RoboScratch.UC.UCDrawable), typeof(ARC.Forms.RoboScratch.UC.UCDrawableRenderer))]
 namespace ARC.Forms.RoboScratch.UC
 {
     /// <summary>
