@@ -9,7 +9,9 @@ namespace TALBEREL
     {
         public enum ADCPortEnum
         {
-            A0, A1, A2, A3, A4, A5, A6, A7
+            A0, A1, A2, A3, A4, A5, A6, A7,
+            // Scripts also name the ports ADC0..ADC7.
+            ADC0 = A0, ADC1 = A1, ADC2 = A2, ADC3 = A3, ADC4 = A4, ADC5 = A5, ADC6 = A6, ADC7 = A7
         }
 
         private readonly TALBEREL _talberel;
