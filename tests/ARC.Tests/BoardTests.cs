@@ -119,7 +119,7 @@ namespace ARC.Tests
 
                 TALBERELManager.EZBs[0].Connect(board.Address);
                 Assert.Equal("Unknown Digital Port: D99", Assert.Throws<Exception>(() => TALBERELManager.SetDigital("D99", true)).Message);
-                Assert.Equal("Invalid EZ-B Board Index: 7.D1", Assert.Throws<Exception>(() => TALBERELManager.GetDigital("7.D1")).Message);
+                Assert.Equal("Invalid EZ-B Board Index: 99.D1", Assert.Throws<Exception>(() => TALBERELManager.GetDigital("99.D1")).Message);
             }
         }
 
