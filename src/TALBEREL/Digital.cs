@@ -34,11 +34,11 @@ namespace TALBEREL
         }
 
         /// <summary>
-        /// Sets several ports in one request.
+        /// Sets several ports in one request; on a board that is not connected nothing is sent.
         /// </summary>
         public void SetDigitalPort(params DigitalItem[] items)
         {
-            _talberel.Request("digital" + string.Concat(items.Select(m => " " + m.Port + (m.Status ? " on" : " off"))));
+            _talberel.Send("digital" + string.Concat(items.Select(m => " " + m.Port + (m.Status ? " on" : " off"))));
         }
     }
 }

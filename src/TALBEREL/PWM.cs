@@ -27,11 +27,12 @@ namespace TALBEREL
         }
 
         /// <summary>
-        /// Sets several ports in one request; each duty cycle is kept within 0..100.
+        /// Sets several ports in one request; each duty cycle is kept within 0..100. On a board that
+        /// is not connected nothing is sent.
         /// </summary>
         public void SetPWM(params PWMItem[] items)
         {
-            _talberel.Request("pwm" + string.Concat(items.Select(m => " " + m.Port + " " + Math.Max(0, Math.Min(100, m.DutyCycle)))));
+            _talberel.Send("pwm" + string.Concat(items.Select(m => " " + m.Port + " " + Math.Max(0, Math.Min(100, m.DutyCycle)))));
         }
     }
 }

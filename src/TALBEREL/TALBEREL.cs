@@ -270,6 +270,22 @@ namespace TALBEREL
                 throw new Exception(string.Format("{0}: {1}", Name, answer.Substring(3).Trim()));
             return answer.Length > 3 ? answer.Substring(3) : string.Empty;
         }
+
+        /// <summary>
+        /// Sends a request that answers nothing, as the port writes that go on while the board is
+        /// away: with no connection, or once it is lost, the write is logged and dropped.
+        /// </summary>
+        internal void Send(string line)
+        {
+            try
+            {
+                Request(line);
+            }
+            catch (Exception ex) when (!IsConnected)
+            {
+                Log(true, "{0} not sent: {1}", line, ex.Message);
+            }
+        }
         #endregion
 
         #region Log

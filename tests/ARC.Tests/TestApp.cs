@@ -76,11 +76,13 @@ namespace ARC.Tests
         public string Type(string text, string value) => Do("type " + Number(text) + " " + value);
 
         /// <summary>
-        /// The number of the element whose line shows the text.
+        /// The number of the element whose line shows the text: quoted whole, else anywhere.
         /// </summary>
         public int Number(string text, int index = 0)
         {
-            var numbers = Regex.Matches(Text, @"^ *(\d+) .*" + Regex.Escape(text) + ".*$", RegexOptions.Multiline).Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+            var numbers = Regex.Matches(Text, @"^ *(\d+) .*""" + Regex.Escape(text) + @""".*$", RegexOptions.Multiline).Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+            if (numbers.Length == 0)
+                numbers = Regex.Matches(Text, @"^ *(\d+) .*" + Regex.Escape(text) + ".*$", RegexOptions.Multiline).Select(m => int.Parse(m.Groups[1].Value)).ToArray();
             Assert.True(numbers.Length > index, "not on the screen: " + text + "\n" + Text);
             return numbers[index];
         }

@@ -23,13 +23,19 @@ namespace ARC.Tests
 
         public TestBoard(bool connect = true)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-
-            Server = new BoardServer(Port) { Output = _printed.Enqueue };
-            Server.Start();
+            // A free port under 32768: the scan page reads announced ports as Int16.
+            for (Port = Random.Shared.Next(20000, 30000); ; Port = Random.Shared.Next(20000, 30000))
+            {
+                Server = new BoardServer(Port) { Output = _printed.Enqueue };
+                try
+                {
+                    Server.Start();
+                    break;
+                }
+                catch (SocketException)
+                {
+                }
+            }
 
             if (TALBERELManager.EZBs == null)
                 TALBERELManager.Initalize();
