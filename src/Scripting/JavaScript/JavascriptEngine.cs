@@ -65,7 +65,7 @@ namespace ARC.Scripting.JavaScript
             _ts = new TALBEREL.EZTaskScheduler(CompilerName, true);
             _ts.OnEventToRun += _ts_OnEventToRun;
             // AllowClr lets scripts reach .NET types.
-            JintEngine = Engine.CreateCancellable(cfg => cfg.AllowClr());
+            JintEngine = new Engine(cfg => cfg.AllowClr());
             _adc = new ADC(this);
             _audio = new Audio(this);
             _digital = new Digital(this);

@@ -1,12 +1,13 @@
 using System;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using Jint;
 
 namespace ARC
 {
     /// <summary>
-    /// Stopping a script, which Jint 2.10.4 cannot do by itself. An engine made by
-    /// CreateCancellable keeps its Options: RequestCancellation sets a timeout of one tick there,
+    /// Stopping a script, which Jint 2.10.4 cannot do by itself. RequestCancellation sets a
+    /// timeout of one tick in the engine's Options (internal in 2.10.4, so read by reflection),
     /// so Jint throws before the next statement, also in an endless loop, and Execute(source, bool)
     /// turns that into CancelledException. Helpers that wait in C# poll CancelRequested. (Jint's
     /// debugger step hook could stop it too, but makes scripts about 75 times slower.)
@@ -22,17 +23,7 @@ namespace ARC
         }
 
         static readonly ConditionalWeakTable<Engine, State> _states = new ConditionalWeakTable<Engine, State>();
-
-        extension(Engine)
-        {
-            public static Engine CreateCancellable(Action<Options> configure)
-            {
-                Options options = null;
-                Engine engine = new Engine(cfg => { options = cfg; configure(cfg); });
-                _states.Add(engine, new State { Options = options });
-                return engine;
-            }
-        }
+        static readonly PropertyInfo _options = typeof(Engine).GetProperty("Options", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 
         extension(Engine engine)
         {
@@ -91,14 +82,14 @@ namespace ARC
             }
         }
 
-        static State state(Engine engine) => _states.GetValue(engine, e => new State());
+        static State state(Engine engine) => _states.GetValue(engine, e => new State { Options = (Options)_options.GetValue(e) });
 
         /// <summary>
         /// Zero means no timeout; Jint reads the interval when the ticks are reset.
         /// </summary>
         static void timeout(Engine engine, State s, TimeSpan interval)
         {
-            s.Options?.TimeoutInterval(interval);
+            s.Options.TimeoutInterval(interval);
             engine.ResetTimeoutTicks();
         }
     }
