@@ -5,10 +5,10 @@ using System.Threading;
 namespace TALBEREL
 {
     /// <summary>
-    /// Runs work items on background threads and hands each one to OnEventToRun with its own task
-    /// id, which can be cancelled on its own. In StartNew mode every item starts at once on its
-    /// own thread; in queue mode items added with AddToQueue run one after another once Start is
-    /// called. OnQueueCompleted is raised when no item is left running.
+    /// Runs work items one after another on a background thread and hands each one to OnEventToRun
+    /// with its own task id, which can be cancelled on its own. One at a time, because the script
+    /// engines keep the state of the run in themselves: a new run waits until the cancelled one
+    /// has ended. OnQueueCompleted is raised when no item is left to run.
     /// </summary>
     public class EZTaskScheduler : DisposableBase
     {
@@ -23,9 +23,8 @@ namespace TALBEREL
 
         private readonly object _lock = new object();
         private readonly Queue<KeyValuePair<int, object>> _queue = new Queue<KeyValuePair<int, object>>();
-        private readonly HashSet<int> _running = new HashSet<int>();
         private readonly HashSet<int> _cancelled = new HashSet<int>();
-        private readonly bool _startNewMode;
+        private readonly bool _startAtOnce;
         private bool _queueRunning;
         private int _lastId;
 
@@ -41,16 +40,16 @@ namespace TALBEREL
             get
             {
                 lock (_lock)
-                    return _running.Count > 0 || _queueRunning;
+                    return _queueRunning;
             }
         }
 
-        /// <param name="startNewMode">True: StartNew runs each item at once on its own thread.
-        /// False: items run one after another, and StartNew queues the item and starts the queue.</param>
-        public EZTaskScheduler(string name, bool startNewMode)
+        /// <param name="startAtOnce">True: StartNew starts running the queue at once. False: the
+        /// caller starts it with Start.</param>
+        public EZTaskScheduler(string name, bool startAtOnce)
         {
             _name = name;
-            _startNewMode = startNewMode;
+            _startAtOnce = startAtOnce;
         }
 
         protected override void DisposeOverride()
@@ -60,26 +59,19 @@ namespace TALBEREL
 
         public int StartNew(object o)
         {
-            int id;
-            lock (_lock)
-            {
-                id = ++_lastId;
-                if (!_startNewMode)
-                    _queue.Enqueue(new KeyValuePair<int, object>(id, o));
-                else
-                    _running.Add(CurrentTaskId = id);
-            }
-            if (!_startNewMode)
+            int id = AddToQueue(o);
+            if (_startAtOnce)
                 Start();
-            else
-                new Thread(() => { run(id, o); finish(id); }) { IsBackground = true, Name = _name }.Start();
             return id;
         }
 
-        public void AddToQueue(object o)
+        public int AddToQueue(object o)
         {
             lock (_lock)
+            {
                 _queue.Enqueue(new KeyValuePair<int, object>(++_lastId, o));
+                return _lastId;
+            }
         }
 
         /// <summary>
@@ -110,16 +102,12 @@ namespace TALBEREL
                     }
                     item = _queue.Dequeue();
                     CurrentTaskId = item.Key;
-                    _running.Add(item.Key);
                 }
                 run(item.Key, item.Value);
                 lock (_lock)
-                {
-                    _running.Remove(item.Key);
                     _cancelled.Remove(item.Key);
-                }
             }
-            finish(0);
+            OnQueueCompleted?.Invoke(this);
         }
 
         private void run(int id, object o)
@@ -132,19 +120,6 @@ namespace TALBEREL
             {
                 OnEventError?.Invoke(this, id, o, ex);
             }
-        }
-
-        private void finish(int id)
-        {
-            bool completed;
-            lock (_lock)
-            {
-                _running.Remove(id);
-                _cancelled.Remove(id);
-                completed = _running.Count == 0 && !_queueRunning;
-            }
-            if (completed)
-                OnQueueCompleted?.Invoke(this);
         }
 
         public bool IsCancelRequested(int taskId)
@@ -179,14 +154,13 @@ namespace TALBEREL
         }
 
         /// <summary>
-        /// Clears the queue and cancels every running task.
+        /// Clears the queue and cancels the running task.
         /// </summary>
         public void StopAllTasks()
         {
             lock (_lock)
             {
                 _queue.Clear();
-                _cancelled.UnionWith(_running);
                 _cancelled.Add(CurrentTaskId);
             }
         }

@@ -14,14 +14,18 @@ namespace ARC.Tests
     /// </summary>
     public class ScriptingTests
     {
+        public ScriptingTests()
+        {
+            if (TALBERELManager.EZBs == null)
+                TALBERELManager.Initalize();
+        }
+
         /// <summary>
         /// Runs a script to its end on an executor and answers what it reported, one line each
         /// (EZ-Script reports its errors as results).
         /// </summary>
         static string Run(ScriptDefinition script)
         {
-            if (TALBERELManager.EZBs == null)
-                TALBERELManager.Initalize();
             var output = new List<string>();
             var executor = ScriptManager.GetExecutor("Test");
             Executor.OnResultHandler onResult = (n, r) => output.Add(r);
@@ -79,6 +83,12 @@ namespace ARC.Tests
                 Assert.True(clock.ElapsedMilliseconds < 1000);
             }
 
+            // Starting a script stops the one running: it ends before the new one runs.
+            executor.StartScriptASync(new ScriptDefinition("", "", "sleep(300); setVar('$Earlier', 1);"));
+            executor.StartScriptASync(new ScriptDefinition("", "", "sleep(300); setVar('$Later', 1);"));
+            Assert.True(SpinWait.SpinUntil(() => VariableManager.DoesVariableExist("$Later"), 3000));
+            Assert.False(VariableManager.DoesVariableExist("$Earlier"));
+
             Assert.Equal("Error on line 2: Attempted to divide by zero.", EZ("$a = 1\n$b = $a / 0"));
         }
 
@@ -92,6 +102,7 @@ namespace ARC.Tests
             Assert.True(SpinWait.SpinUntil(() => ScriptManager.GetExecutor("Blink").Script.Contains("$Blinked"), 5000));
 
             var loop = ScriptManager.GetExecutor("Blink");
+            Assert.True(SpinWait.SpinUntil(() => !loop.IsScriptRunning, 5000));
             loop.StartScriptASync(new ScriptDefinition("", "", "while (true) { sleep(10); }"));
             Assert.True(SpinWait.SpinUntil(() => loop.IsScriptRunning, 2000));
             EZ("ControlCommand(\"Blink\", ScriptStop)");
