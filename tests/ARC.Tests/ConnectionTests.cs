@@ -126,6 +126,21 @@ namespace ARC.Tests
         }
 
         [Fact]
+        public void TheInterfaceBuilderJoystickDrivesThroughItsRenderer()
+        {
+            var app = OpenSample();
+            using (var board = new TestBoard())
+            {
+                app.Tap("Remote");
+                app.Do("drag " + app.Number("view UCJoystickPad") + " 400 0");
+
+                board.Printed("digital D11 = on");
+                board.Printed("digital D11 = off");
+                Assert.Equal("\"Stop\"", VariableManager.GetVariable("$Direction"));
+            }
+        }
+
+        [Fact]
         public void ScriptsMoveTheRobotThroughThePanels()
         {
             OpenSample();
