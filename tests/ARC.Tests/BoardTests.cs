@@ -129,7 +129,7 @@ namespace ARC.Tests
             var cfg = ConfigurationTools.LoadConfiguration(Path.Combine(AppContext.BaseDirectory, "Data", "SampleProject.xml"));
 
             Assert.Equal(2017, cfg.EZBuilderVersionMajor);
-            Assert.Equal(10, cfg.ConfigurationFormList.Length);
+            Assert.Equal(12, cfg.ConfigurationFormList.Length);
             Assert.Equal("$Connected = 1", cfg.ConfigurationFormList[0].Connection.ScriptConnectionEstablished[0].EZScript);
             Assert.Equal(Servo.ServoPortEnum.D16, cfg.ConfigurationFormList[4].ModifiedServoMovementPanel.ModifiedServoLeftPort2.Port);
             Assert.Equal(Digital.DigitalPortEnum.D14, cfg.ConfigurationFormList[3].HBridgePWMMovementPanel.HBridgeLeftPWMv2.DigitalPort);

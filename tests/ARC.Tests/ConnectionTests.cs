@@ -109,10 +109,13 @@ namespace ARC.Tests
                 board.Printed("digital D11 = on");
                 board.Printed("digital D12 = on");
                 board.Printed("pwm D14 = 100");
+                board.Printed("digital D1 = on");
+                board.Printed("digital D3 = on");
                 board.Printed("servo D16 = 180");
                 board.Printed("servo D17 = 1");
                 Assert.Equal("\"Forward\"", VariableManager.GetVariable("$Direction"));
                 Assert.True(SpinWait.SpinUntil(() => VariableManager.GetVariable("$Moved") == "\"forward\"", 5000));
+                Assert.True(SpinWait.SpinUntil(() => VariableManager.DoesVariableExist("$Scripted"), 5000));
 
                 EZ("SetSpeed(128)");
                 board.Printed("pwm D14 = 50");
