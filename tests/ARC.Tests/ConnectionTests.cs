@@ -12,17 +12,6 @@ namespace ARC.Tests
     /// </summary>
     public class ConnectionTests
     {
-        static string EZ(string script)
-        {
-            string output = string.Empty;
-            var executor = ScriptManager.GetExecutor("Test");
-            Executor.OnResultHandler onResult = (n, r) => output += r;
-            executor.OnResult += onResult;
-            executor.StartScriptBlocking(new ScriptDefinition("", script));
-            executor.OnResult -= onResult;
-            return output;
-        }
-
         static TestApp OpenSample()
         {
             var app = TestApp.Start(true, (101, "Sample Robot", "SampleProject.xml"));
@@ -89,7 +78,7 @@ namespace ARC.Tests
             using (var board = new TestBoard(connect: false))
             {
                 Common.SetRegistryEntry(Constants.RegistryKeys.BoardAddress, board.Address);
-                EZ("ControlCommand(\"Connection\", Connect0)");
+                ScriptingTests.EZ("ControlCommand(\"Connection\", Connect0)");
 
                 Assert.True(TALBERELManager.EZBs[0].IsConnected);
                 board.Printed("i2c clock = 100000");
@@ -102,7 +91,7 @@ namespace ARC.Tests
             var app = OpenSample();
             using (var board = new TestBoard())
             {
-                EZ("SetSpeed(255)");
+                ScriptingTests.EZ("SetSpeed(255)");
                 app.Tap("HBridge PWM");
                 app.Tap("^");
 
@@ -117,7 +106,7 @@ namespace ARC.Tests
                 Assert.True(SpinWait.SpinUntil(() => VariableManager.GetVariable("$Moved") == "\"forward\"", 5000));
                 Assert.True(SpinWait.SpinUntil(() => VariableManager.DoesVariableExist("$Scripted"), 5000));
 
-                EZ("SetSpeed(128)");
+                ScriptingTests.EZ("SetSpeed(128)");
                 board.Printed("pwm D14 = 50");
 
                 app.Tap("[]");
@@ -149,15 +138,15 @@ namespace ARC.Tests
             OpenSample();
             using (var board = new TestBoard())
             {
-                EZ("Forward(255)");
+                ScriptingTests.EZ("Forward(255)");
                 board.Printed("digital D11 = on");
-                EZ("Left(200, 300)");
+                ScriptingTests.EZ("Left(200, 300)");
                 board.Printed("digital D10 = on");
                 Assert.Equal("\"Stop\"", VariableManager.GetVariable("$Direction"));
 
                 ScriptManager.GetExecutor("Test").StartScriptBlocking(new ScriptDefinition("", "", "Movement.reverse();"));
                 Assert.Equal("\"Reverse\"", VariableManager.GetVariable("$Direction"));
-                EZ("Stop()");
+                ScriptingTests.EZ("Stop()");
                 Assert.Equal("\"Stop\"", VariableManager.GetVariable("$Direction"));
             }
         }

@@ -44,7 +44,7 @@ namespace ARC.Tests
             return string.Join("\n", output);
         }
 
-        static string EZ(string script) => Run(new ScriptDefinition("", script));
+        internal static string EZ(string script) => Run(new ScriptDefinition("", script));
 
         [Fact]
         public void TheScriptPageRunsItsScriptAndControlCommandRunsAnother()
