@@ -553,7 +553,10 @@ namespace Xamarin.Forms.Platform.Android
             return "nothing responds to a tap there";
         }
 
-        /// <summary>A finger put down at the view's centre, moved in 2-pixel steps to (x, y) and lifted there.</summary>
+        /// <summary>
+        /// A finger put down at the view's centre, moved in 2-pixel steps to (x, y) and lifted there.
+        /// A view taken off the screen meanwhile gets a Cancel instead, and nothing after it, as on Android.
+        /// </summary>
         void Drag(VisualElement element, AView native, float x, float y)
         {
             float density = Resources.Screen.DisplayMetrics.Density;
@@ -565,11 +568,12 @@ namespace Xamarin.Forms.Platform.Android
             }
             float x0 = native.Width / 2f, y0 = native.Height / 2f;
             void touch(MotionEventActions action, float tx, float ty) => native.DispatchTouchEvent(new MotionEvent(action, tx, ty, (float)(left * density) + tx, (float)(top * density) + ty));
+            bool detached() => !_renderers.ContainsKey(element);
             touch(MotionEventActions.Down, x0, y0);
             int steps = Math.Max(1, (int)(Math.Max(Math.Abs(x - x0), Math.Abs(y - y0)) / 2));
-            for (int i = 1; i <= steps; i++)
+            for (int i = 1; i <= steps && !detached(); i++)
                 touch(MotionEventActions.Move, x0 + (x - x0) * i / steps, y0 + (y - y0) * i / steps);
-            touch(MotionEventActions.Up, x, y);
+            touch(detached() ? MotionEventActions.Cancel : MotionEventActions.Up, x, y);
         }
 
         /// <summary>
