@@ -45,22 +45,23 @@ namespace ARC.Forms.RoboScratch.UC
 
             HelpTxt = @"Plays selected sound and wait until finished";
 
-            // Track numbers come from the picker count at the time each item is added, so they run
-            // 0, 1, 2 in order across all soundboards in turn. They match the board's own track
-            // index only for the first soundboard.
+            // Track numbers restart at zero for each soundboard, giving the position of the file
+            // within that soundboard's list, as the board's Track_N command reads it.
             _picker = new UIPicker(10);
             _picker.HorizontalOptions = LayoutOptions.Fill;
 
             //Load up sounds available
             foreach (ConfigurationFormV2 cfSoundBoard in FormMainMenu.GetConfigurationFormByType("Soundboardv4"))
             {
+                int trackNumber = 0;
+
                 foreach (SoundBoardv4Config objSound in cfSoundBoard.SoundBoardv4.SoundBoardList)
                 {
                     _picker.AddItem(new CmdObject
                     {
                         ControlName = cfSoundBoard.Title,
                         Track_Name = objSound.Filename.Replace("_", " "),
-                        Track_Number = string.Format("Track_{0}", _picker.Count),
+                        Track_Number = string.Format("Track_{0}", trackNumber++),
                     });
                 }
             }
