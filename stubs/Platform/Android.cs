@@ -636,24 +636,6 @@ namespace Android.Views
     }
 }
 
-namespace Android.Webkit
-{
-    public interface IValueCallback
-    {
-        void OnReceiveValue(Java.Lang.Object value);
-    }
-
-    /// <summary>A headless web view: no page is rendered, so every script answers "null".</summary>
-    public class WebView : View
-    {
-        public WebView(Context context) : base(context)
-        {
-        }
-
-        public void EvaluateJavascript(string script, IValueCallback resultCallback) => Host.Post(() => resultCallback?.OnReceiveValue(new Java.Lang.String("null")));
-    }
-}
-
 namespace Android.Widget
 {
     public class ImageView : View

@@ -7,6 +7,7 @@ using Android.Views;
 using AColor = Android.Graphics.Color;
 using AView = Android.Views.View;
 using AWebView = Android.Webkit.WebView;
+using WebViewClient = Android.Webkit.WebViewClient;
 
 namespace Xamarin.Forms.Platform.Android
 {
@@ -123,7 +124,11 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
-    public class WebViewRenderer : ViewRenderer<WebView, AWebView>
+    /// <summary>
+    /// As Android's: the element's Source is loaded into the native web view, and a page that
+    /// finished loading raises the element's Navigated.
+    /// </summary>
+    public class WebViewRenderer : ViewRenderer<WebView, AWebView>, IWebViewDelegate
     {
         public WebViewRenderer(Context context) : base(context)
         {
@@ -133,7 +138,31 @@ namespace Xamarin.Forms.Platform.Android
         {
             base.OnElementChanged(e);
             if (Control == null && e.NewElement != null)
+            {
                 SetNativeControl(new AWebView(Context));
+                Control.SetWebViewClient(new Client(this));
+            }
+            e.NewElement?.Source?.Load(this);
+        }
+
+        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            base.OnElementPropertyChanged(sender, e);
+            if (e.PropertyName == WebView.SourceProperty.PropertyName)
+                Element.Source?.Load(this);
+        }
+
+        void IWebViewDelegate.LoadHtml(string html, string baseUrl) => throw new NotSupportedException("the app loads no HTML text");
+
+        void IWebViewDelegate.LoadUrl(string url) => Control.LoadUrl(url);
+
+        sealed class Client : WebViewClient
+        {
+            readonly WebViewRenderer _renderer;
+
+            public Client(WebViewRenderer renderer) => _renderer = renderer;
+
+            public override void OnPageFinished(AWebView view, string url) => ((IWebViewController)_renderer.Element).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, _renderer.Element.Source, url, WebNavigationResult.Success));
         }
     }
 

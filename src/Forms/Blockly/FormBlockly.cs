@@ -355,6 +355,7 @@ namespace ARC.Forms.Blockly
         {
             // Keep the current XML content before opening the save form.
             string xml = await _webView.EvaluateJavascript("getWorkspaceXML();");
+            xml = xml.Replace(@"\u003C", "<");
             _XML_FILESHEET = xml;
             await Navigation.PushAsync(new FormSave());
         }
