@@ -59,5 +59,10 @@ namespace ARC.Tests
             TALBERELManager.EZBs[0].Disconnect();
             Server.Stop();
         }
+
+        /// <summary>
+        /// What the board has printed so far, in order.
+        /// </summary>
+        public string[] Lines => _printed.ToArray();
     }
 }
