@@ -1,18 +1,20 @@
-// Stand-in for the phone's microphone, a device this host does not have: a recording is silence as long as the recording lasted.
 using System;
-using System.Linq;
+using System.IO;
 using System.Threading.Tasks;
+using Android.Media;
 using TALBEREL;
 
 namespace ARC
 {
     /// <summary>
-    /// Records in the board's audio format (8-bit unsigned at EZBv4Sound.AUDIO_SAMPLE_BITRATE, 128
-    /// being silence), so the bytes can go straight to SoundV4.PlayData.
+    /// Records the phone's microphone through Android's audio recorder in the board's audio format
+    /// (8-bit unsigned at EZBv4Sound.AUDIO_SAMPLE_BITRATE, 128 being silence), so the bytes can go
+    /// straight to SoundV4.PlayData.
     /// </summary>
     public class Microphone : IDisposable
     {
-        private DateTime _started;
+        private AudioRecord _recorder;
+        private Task<byte[]> _reading;
         private byte[] _recorded = new byte[0];
 
         public bool IsRecording { get; private set; }
@@ -24,29 +26,42 @@ namespace ARC
 
         public void StartRecording()
         {
-            _started = DateTime.Now;
+            int size = AudioRecord.GetMinBufferSize(EZBv4Sound.AUDIO_SAMPLE_BITRATE, ChannelIn.Mono, Encoding.Pcm8bit);
+            _recorder = new AudioRecord(AudioSource.Mic, EZBv4Sound.AUDIO_SAMPLE_BITRATE, ChannelIn.Mono, Encoding.Pcm8bit, size);
+            _recorder.StartRecording();
             IsRecording = true;
+
+            // Reads until the recorder, once stopped, has nothing more.
+            _reading = Task.Run(() =>
+            {
+                MemoryStream recording = new MemoryStream();
+                byte[] buffer = new byte[size];
+                for (int n; (n = _recorder.Read(buffer, 0, size)) > 0;)
+                    recording.Write(buffer, 0, n);
+                return recording.ToArray();
+            });
         }
 
         /// <summary>
         /// Ends the recording and returns its bytes; called when not recording it returns the last
         /// recording again.
         /// </summary>
-        public Task<byte[]> StopRecording()
+        public async Task<byte[]> StopRecording()
         {
             if (IsRecording)
             {
                 IsRecording = false;
-                int samples = (int)((DateTime.Now - _started).TotalSeconds * EZBv4Sound.AUDIO_SAMPLE_BITRATE);
-                _recorded = Enumerable.Repeat((byte)128, samples).ToArray();
+                _recorder.Stop();
+                _recorded = await _reading;
+                _recorder.Release();
             }
 
-            return Task.FromResult(_recorded);
+            return _recorded;
         }
 
         public void Dispose()
         {
-            IsRecording = false;
+            StopRecording();
         }
     }
 }

@@ -1,32 +1,45 @@
-// Stand-in for the phone's sound player: this host has no speaker, so a sound's data is taken to play and nothing is heard.
 using System;
+using System.IO;
+using Android.Media;
 using ARC.Config.Sub;
 
 namespace ARC
 {
     /// <summary>
-    /// Plays sound board clips on the phone, one at a time.
+    /// Plays sound board clips and audio files on the phone's speaker through Android's media
+    /// player, one at a time.
     /// </summary>
     public class SoundPlayer : IDisposable
     {
-        private byte[] _playing;
+        private readonly MediaPlayer _player = new MediaPlayer();
 
         /// <summary>
-        /// Starts a clip, replacing the one playing.
+        /// Starts a clip, replacing the one playing. The media player plays files, so the clip's
+        /// bytes are written to one in the app's temporary folder first.
         /// </summary>
         public void Play(SoundBoardConfig sound)
         {
-            _playing = sound.Contents;
+            string path = Path.Combine(Path.GetTempPath(), "SoundPlayer.clip");
+            File.WriteAllBytes(path, sound.Contents);
+            Play(path);
+        }
+
+        public void Play(string filename)
+        {
+            _player.Reset();
+            _player.SetDataSource(filename);
+            _player.Prepare();
+            _player.Start();
         }
 
         public void Stop()
         {
-            _playing = null;
+            _player.Stop();
         }
 
         public void Dispose()
         {
-            Stop();
+            _player.Release();
         }
     }
 }

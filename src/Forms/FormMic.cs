@@ -287,8 +287,8 @@ namespace ARC.Forms
         }
 
         /// <summary>
-        /// Entry point for script commands. MicRepeat always plays slot 0, and "track_N" plays slot
-        /// N. Any error, including a bad number, is logged and not rethrown.
+        /// Entry point for script commands. MicRepeat plays the last selected slot, and "track_N"
+        /// plays slot N. Any error, including a bad number, is logged and not rethrown.
         /// </summary>
         public static void SendCommand(ConfigurationFormV2 cf, string windowCommand, params string[] values)
         {
@@ -296,7 +296,7 @@ namespace ARC.Forms
             {
                 if (windowCommand.Equals(ControlCommands.MicRepeat, StringComparison.CurrentCultureIgnoreCase))
                 {
-                    playBuffer(cf, 0);
+                    playBuffer(cf, AUDIO_BUFFER_LAST_SELECTED_ID);
                 }
                 else if (windowCommand.ToLower().StartsWith("track_"))
                 {

@@ -182,7 +182,7 @@ namespace ARC.Forms
             {
                 lblDetails.TextColor = Color.Red;
                 btnHome.BackgroundColor = Color.Red;
-                ScriptManager.GetExecutor(_cf.Title).StartScriptASync(_cf.WiiRemote.ScriptWiiStop);
+                ScriptManager.GetExecutor(_cf.Title).StartScriptASync(_cf.WiiRemote.ScriptWiiTrackingStop);
             }
 
         }
@@ -254,9 +254,7 @@ namespace ARC.Forms
                         // sensitivity, so small jitter does not start it again.
                         if (Functions.Diff(_cf.WiiRemote.WiiAccelSensitivity, x, _lastAccelX))
                         {
-                            // The stored baseline is the absolute value, so tilting -0.5 then 0.5
-                            // compares 0.5 with 0.5. The sign is dropped from later comparisons.
-                            _lastAccelX = Math.Abs(x);
+                            _lastAccelX = x;
                             ScriptManager.GetExecutor(_cf.Title).StartScriptASync(_cf.WiiRemote.ScriptWiiAccel);
                         }
                     }
@@ -274,7 +272,7 @@ namespace ARC.Forms
                         // script, so one tick can start it twice.
                         if (Functions.Diff(_cf.WiiRemote.WiiAccelSensitivity, y, _lastAccelY))
                         {
-                            _lastAccelY = Math.Abs(y);
+                            _lastAccelY = y;
                             ScriptManager.GetExecutor(_cf.Title).StartScriptASync(_cf.WiiRemote.ScriptWiiAccel);
                         }
                     }

@@ -82,7 +82,10 @@ namespace TALBEREL
         private void PlayData(byte[] data, int[] progressSamplePositions)
         {
             if (!_talberel.IsConnected)
-                throw new Exception(string.Format("Not connected to {0}", _talberel.Name));
+            {
+                _talberel.Log(true, "Audio not sent: not connected to {0}", _talberel.Name);
+                return;
+            }
             lock (_lock)
             {
                 Stop();

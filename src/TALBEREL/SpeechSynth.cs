@@ -217,6 +217,10 @@ namespace TALBEREL
 
 		public void SayStop()
 		{
+			if (_textToSpeech == null)
+				return;
+
+			_textToSpeech.Stop();
 		}
 
 		public void SetDictionaryOfPhrases(string[] phraseList)

@@ -97,6 +97,7 @@ namespace Android.Content
     {
         public const string VibratorService = "vibrator";
         public const string WifiService = "wifi";
+        public const string SensorService = "sensor";
 
         public Resources Resources => Resources.Screen;
 
@@ -104,6 +105,7 @@ namespace Android.Content
         {
             VibratorService => new Vibrator(),
             WifiService => new Android.Net.Wifi.WifiManager(),
+            SensorService => new Android.Hardware.SensorManager(),
             _ => null
         };
     }
@@ -459,6 +461,12 @@ namespace Android.Speech.Tts
 
         public void Shutdown()
         {
+        }
+
+        public OperationResult Stop()
+        {
+            Host.Note("say stop");
+            return OperationResult.Success;
         }
     }
 }

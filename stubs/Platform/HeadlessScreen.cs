@@ -147,6 +147,8 @@ namespace Xamarin.Forms.Platform.Android
     /// settle and answers the new screen:
     ///   tap N | type N text | pick N i | toggle N | slide N v | back | answer N | wait ms | show | quit
     ///   drag N x y   touch Down at the custom view's centre, Moves, and Up at (x, y), in its pixels
+    ///   tilt x y     the phone tilted: the pull of gravity along its x and y axes, in g (-1..1)
+    ///   mic file.wav the sound the phone's microphone hears from now on (mic alone: silence)
     /// </summary>
     public sealed class HeadlessScreen
     {
@@ -208,6 +210,12 @@ namespace Xamarin.Forms.Platform.Android
                 return null;
             if (command == "wait")
                 Thread.Sleep(words.Length > 1 && int.TryParse(words[1], out int ms) ? ms : 0);
+            else if (command == "tilt" && words.Length == 3 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float x) && float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
+                global::Android.Hardware.SensorManager.Tilt(x, y);
+            else if (command == "tilt")
+                error = "usage: tilt x y";
+            else if (command == "mic")
+                error = global::Android.Media.AudioRecord.Hear(line.Trim().Substring(3).Trim());
             else if (command != "show")
                 Host.Send(() => error = Perform(command, words));
             Host.WaitIdle();

@@ -1036,7 +1036,8 @@ namespace ARC.Scripting.Eval
 
         public bool doPlayAudio(object[] parameters)
         {
-            return false;
+            AudioPlayer.Play(FunctionEval.UnescapeToString(parameters[0]));
+            return true;
         }
 
         public bool doRelease(object[] parameters)
