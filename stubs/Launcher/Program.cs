@@ -7,7 +7,8 @@ namespace Launcher
 {
     /// <summary>
     /// Prints the screen, then reads one command a line (tap N, type N text, pick N i, toggle N,
-    /// slide N v, drag N x y, back, answer N, wait ms, show, quit) and prints the screen after
+    /// slide N v, drag N x y, back, answer N, wait ms, show, quit; tilt x y and mic file.wav for
+    /// what the phone senses) and prints the screen after
     /// each. Ends on quit, at the end of input, or when the app ends itself; a crash of the app
     /// is printed and ends the program with exit code 1.
     /// </summary>

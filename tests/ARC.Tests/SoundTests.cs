@@ -45,7 +45,7 @@ namespace ARC.Tests
                 w.Write(Encoding.ASCII.GetBytes("data"));
                 w.Write(samples * 2);
                 for (int i = 0; i < samples; i++)
-                    w.Write((short)(i % 50 * 1000));
+                    w.Write((short)(i % 30 * 1000));
             }
             return path;
         }
