@@ -54,15 +54,15 @@ namespace ARC.Tests
             Assert.True(SpinWait.SpinUntil(() => _printed.Contains(line), 5000), "the board did not print: " + line + "\nit printed: " + string.Join(" | ", _printed));
         }
 
+        /// <summary>
+        /// The lines the board has printed so far.
+        /// </summary>
+        public string[] Lines => _printed.ToArray();
+
         public void Dispose()
         {
             TALBERELManager.EZBs[0].Disconnect();
             Server.Stop();
         }
-
-        /// <summary>
-        /// What the board has printed so far, in order.
-        /// </summary>
-        public string[] Lines => _printed.ToArray();
     }
 }
