@@ -441,6 +441,8 @@ namespace Xamarin.Forms.Platform.Android
             {
                 var native = renderer.NativeView;
                 d = "view " + element.GetType().Name + (native is TextView t ? " " + Quote(t.Text) : "") + " " + native.Width + "x" + native.Height + "px";
+                if (native is ImageView picture && picture.Bitmap != null)
+                    d += " picture " + picture.Bitmap.Width + "x" + picture.Bitmap.Height;
             }
             if (element is View view && !(element is Button) && !(element is ImageButton) && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
                 d = (d ?? "area " + element.GetType().Name) + " (tap)";

@@ -6,9 +6,9 @@ using SharedForms.Android;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(UCHardwareImage), typeof(UCHardwareImageRenderer))]
 namespace ARC.Forms.UC
 {
-#if __ANDROID__
     public class UCHardwareImageRenderer : ViewRenderer<UCHardwareImage, ImageView>
     {
         public UCHardwareImageRenderer() : base(MainActivity.Instance)
@@ -66,5 +66,4 @@ namespace ARC.Forms.UC
         }
 
     }
-#endif
 }
