@@ -103,8 +103,7 @@ namespace ARC.Forms.UC
         ObjectLocation.GlyphEnum _lastGlyph = ObjectLocation.GlyphEnum.None;
 
         /// <summary>
-        /// This covers only colour, glyph, custom colour and face. A config with only YCbCr
-        /// tracking enabled never starts the tracker, even though threadTracker handles it.
+        /// Any detector threadTracker handles: colour, glyph, custom colour, YCbCr and face.
         /// </summary>
         private bool IsTrackingSet
         {
@@ -113,6 +112,7 @@ namespace ARC.Forms.UC
                 return (_cf.CameraDevice.CameraTrackingColor ||
                         _cf.CameraDevice.CameraTrackingGlyph ||
                         _cf.CameraDevice.CameraTrackingCustomColor ||
+                        _cf.CameraDevice.CameraTrackingCustomCbCrColor ||
                         _cf.CameraDevice.CameraTrackingFace);
             }
         }
@@ -382,22 +382,20 @@ namespace ARC.Forms.UC
                             {
                                 _lastGlyph = objectLocation.Glyph;
 
-                                // The script runs only when both a CameraScriptGlyphN text and a
-                                // ScriptGlyphN exist. Each guard tests the Camera-prefixed string
-                                // but starts the other property.
-                                if (objectLocation.Glyph == ObjectLocation.GlyphEnum.Glyph_1 && _cf.CameraDevice.CameraScriptGlyph1 != string.Empty)
+                                // The script runs only when that glyph has one.
+                                if (objectLocation.Glyph == ObjectLocation.GlyphEnum.Glyph_1 && _cf.CameraDevice.ScriptGlyph1.ToString() != string.Empty)
                                 {
                                     ARC.Scripting.ScriptManager.GetExecutor(_cf.Title).StartScriptASync(_cf.CameraDevice.ScriptGlyph1);
                                 }
-                                else if (objectLocation.Glyph == ObjectLocation.GlyphEnum.Glyph_2 && _cf.CameraDevice.CameraScriptGlyph2 != string.Empty)
+                                else if (objectLocation.Glyph == ObjectLocation.GlyphEnum.Glyph_2 && _cf.CameraDevice.ScriptGlyph2.ToString() != string.Empty)
                                 {
                                     ARC.Scripting.ScriptManager.GetExecutor(_cf.Title).StartScriptASync(_cf.CameraDevice.ScriptGlyph2);
                                 }
-                                else if (objectLocation.Glyph == ObjectLocation.GlyphEnum.Glyph_3 && _cf.CameraDevice.CameraScriptGlyph3 != string.Empty)
+                                else if (objectLocation.Glyph == ObjectLocation.GlyphEnum.Glyph_3 && _cf.CameraDevice.ScriptGlyph3.ToString() != string.Empty)
                                 {
                                     ARC.Scripting.ScriptManager.GetExecutor(_cf.Title).StartScriptASync(_cf.CameraDevice.ScriptGlyph3);
                                 }
-                                else if (objectLocation.Glyph == ObjectLocation.GlyphEnum.Glyph_4 && _cf.CameraDevice.CameraScriptGlyph4 != string.Empty)
+                                else if (objectLocation.Glyph == ObjectLocation.GlyphEnum.Glyph_4 && _cf.CameraDevice.ScriptGlyph4.ToString() != string.Empty)
                                 {
                                     ARC.Scripting.ScriptManager.GetExecutor(_cf.Title).StartScriptASync(_cf.CameraDevice.ScriptGlyph4);
                                 }
@@ -445,7 +443,7 @@ namespace ARC.Forms.UC
                             _currentlyTracking = false;
                             VariableManager.SetVariable(_cf.CameraDevice.VariableTrackingStatus, false);
                             OnTrackingStatus?.Invoke(_currentlyTracking);
-                            if (_cf.CameraDevice.CameraScriptObjectLost != string.Empty &&
+                            if (_cf.CameraDevice.ScriptObjectLost.ToString() != string.Empty &&
                                 _cf.CameraDevice.CameraUseTrackingScripts)
                                 ARC.Scripting.ScriptManager.GetExecutor(_cf.Title)
                                     .StartScriptASync(_cf.CameraDevice.ScriptObjectLost);
@@ -471,7 +469,7 @@ namespace ARC.Forms.UC
                                 _currentlyTracking = true;
                                 VariableManager.SetVariable(_cf.CameraDevice.VariableTrackingStatus, true);
                                 OnTrackingStatus?.Invoke(_currentlyTracking);
-                                if (_cf.CameraDevice.CameraScriptObjectFound != string.Empty &&
+                                if (_cf.CameraDevice.ScriptObjectFound.ToString() != string.Empty &&
                                     _cf.CameraDevice.CameraUseTrackingScripts)
                                     ARC.Scripting.ScriptManager.GetExecutor(_cf.Title)
                                         .StartScriptASync(_cf.CameraDevice.ScriptObjectFound);
@@ -552,6 +550,9 @@ namespace ARC.Forms.UC
                     if (objectLocations.Count != 0 && _cf.CameraDevice.CameraMovementTracking)
                     {
                         var objectLocation = objectLocations[0];
+                        // Any movement is remembered, so that it can be stopped when the target
+                        // is gone.
+                        _weMoved = true;
 
                         //Track Left and Right
                         if (_cf.CameraDevice.CameraAllowLeftRightMovement)
@@ -628,10 +629,6 @@ namespace ARC.Forms.UC
                                         _cf.CameraDevice.MovementSpeedForwardRightWheel);
                                 else
                                     TALBERELManager.MovementManager.GoForward();
-                                // Only forward motion is remembered, so that it can be stopped
-                                // when the target is gone. Turns and vertical moves without a
-                                // delay keep running until some other command stops them.
-                                _weMoved = true;
                             }
                         }
 
@@ -1009,6 +1006,14 @@ namespace ARC.Forms.UC
             }
             else if (windowCommand.Equals(ControlCommands.CameraStart, StringComparison.OrdinalIgnoreCase))
             {
+                // Starts this control's views on the page showing, e.g. an Interface Builder camera
+                // opened before the board connected.
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    foreach (var view in ((IElementController)FormMainMenu._NavigationPage.CurrentPage).Descendants().OfType<UCCameraViewPort>())
+                        if (view._cf == _cf)
+                            view.StartCamera();
+                });
             }
             else
             {
