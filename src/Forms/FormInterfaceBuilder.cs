@@ -162,9 +162,9 @@ namespace ARC.Forms
                 // The stream factory makes a fresh MemoryStream on each load, so the image can be
                 // decoded again after being recycled.
                 image.Source = Xamarin.Forms.ImageSource.FromStream(() => new System.IO.MemoryStream(_cf.InterfaceBuilderCfg.BGImage));
-                // Width and Height are the laid-out size, which can still be -1 before the first
-                // layout pass, unlike WidthRequest and HeightRequest used for the ratios.
-                _layoutInterface.Children.Add(image, new Xamarin.Forms.Rectangle(0,0,this._layoutInterface.Width,this._layoutInterface.Height));
+                // The requested size, as for the ratios: Width and Height are still -1 before the
+                // first layout pass.
+                _layoutInterface.Children.Add(image, new Xamarin.Forms.Rectangle(0,0,this._layoutInterface.WidthRequest,this._layoutInterface.HeightRequest));
             }
 
             // record if we found a back button:
@@ -272,10 +272,12 @@ namespace ARC.Forms
                 #region Camera
                 else if (cfg.InterfaceBuilderCfgObjectType == InterfaceBuilderCfgObject.InterfaceBuilderCfgObjectTypeEnum.Camera)
                 {
-                    // Only the first camera control of the project is used for the viewport.
+                    // The camera control named by CameraTitle is used for the viewport, else the
+                    // project's first.
                     if (FormMainMenu.DoesConfigurationFormTypeExist("CameraDevice"))
                     {
-                        var cc = FormMainMenu.GetConfigurationFormByType("CameraDevice")[0];
+                        var cameras = FormMainMenu.GetConfigurationFormByType("CameraDevice");
+                        var cc = Array.Find(cameras, m => m.Title.Equals(cfg.CameraTitle, StringComparison.InvariantCultureIgnoreCase)) ?? cameras[0];
                         var ucCameraViewPort = new UCCameraViewPort(cfg.GUID, cc, true);
 
                         _layoutInterface.Children.Add(ucCameraViewPort, layoutRectangle);
