@@ -185,7 +185,7 @@ namespace ARC.Forms
             VariableManager.SetVariable(sender.Config.VariableAction, action.Title);
             VariableManager.SetVariable(sender.Config.VariableIsRunning, true);
 
-            if (sender.Config.ScriptStart != string.Empty)
+            if (sender.Config.ScriptStartDef.ToString() != string.Empty)
             {
                 ScriptManager.GetExecutor(sender.Name).StartScriptASync(sender.Config.ScriptStartDef);
             }
@@ -206,7 +206,7 @@ namespace ARC.Forms
             
             VariableManager.SetVariable(sender.Config.VariableIsRunning, false);
 
-            if (sender.Config.ScriptEnd != string.Empty)
+            if (sender.Config.ScriptEndDef.ToString() != string.Empty)
             {
                 ScriptManager.GetExecutor(sender.Name).StartScriptASync(sender.Config.ScriptEndDef);
             }

@@ -88,8 +88,12 @@ namespace ARC.Services.AutoPosition
             _ts.CancelCurrentTask();
         }
 
+        /// <summary>
+        /// A new action takes over: the running one is cancelled and any waiting one dropped.
+        /// </summary>
         private void startWorker(AutoPositionAction action)
         {
+            _ts.StopAllTasks();
             _ts.StartNew(action);
         }
 
@@ -389,6 +393,8 @@ namespace ARC.Services.AutoPosition
 
         public void ExecAction(AutoPositionAction.ActionTypeEnum actionType)
         {
+            if (!Config.DoesActionExist(actionType))
+                return;
             AutoPositionAction action = Config.GetActionByType(actionType);
             if (action.Frames.Length == 0)
                 return;
