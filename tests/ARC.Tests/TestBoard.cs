@@ -54,6 +54,11 @@ namespace ARC.Tests
             Assert.True(SpinWait.SpinUntil(() => _printed.Contains(line), 5000), "the board did not print: " + line + "\nit printed: " + string.Join(" | ", _printed));
         }
 
+        /// <summary>
+        /// Every line the board has printed so far.
+        /// </summary>
+        public string[] Lines => _printed.ToArray();
+
         public void Dispose()
         {
             TALBERELManager.EZBs[0].Disconnect();
