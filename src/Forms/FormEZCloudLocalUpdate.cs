@@ -136,11 +136,12 @@ namespace ARC.Forms
                 }
 
                 //Render a Updater for each project GUID
+                var details = projectGuids.ToDictionary(id => id, ProjectStorageManager.GetDetails);
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     foreach (int projId in projectGuids)
                     {
-                        var psd = ProjectStorageManager.GetDetails(projId);
+                        var psd = details[projId];
 
                         var updater = new UCAutoUpdate(projId, psd.Filename, psd.ModifiedDateTime);
                         updater.OnCompleted += new UCAutoUpdate.OnCompletedHandler(updater_OnCompleted);
@@ -153,9 +154,7 @@ namespace ARC.Forms
             }
             catch (Exception ex)
             {
-                // This runs on the completion callback's thread rather than through the
-                // main-thread dispatcher.
-                _lblStatus.Text += "Error loading project list. " + ex.ToString();
+                Device.BeginInvokeOnMainThread(() => { _lblStatus.Text += "Error loading project list. " + ex.ToString(); });
             }
         }
 
