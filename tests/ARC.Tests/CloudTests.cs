@@ -267,6 +267,9 @@ namespace ARC.Tests
                 app.Do("answer 1");
                 Assert.DoesNotContain("My trim", app.Text);
                 Assert.Equal(new[] { 501, 502 }, ServoProfileStorageManager.GetAllIDs());
+
+                app.Tap("Set to defaults");
+                Assert.Equal(0, TALBERELManager.EZBs[0].Servo.GetServoFineTune(TALBEREL.Servo.ServoPortEnum.D0));
             }
         }
 
