@@ -279,8 +279,11 @@ namespace ARC.Forms
 				// start a second load.
 				_ActionType = ActionTypesEnum.NA;
 				await loadProject(_FileId);
-				await showHome();
-				return;
+				if (_APP_CONFIG != null)
+				{
+					await showHome();
+					return;
+				}
 			}
 
 			//show or hide the the project stack
@@ -567,14 +570,14 @@ namespace ARC.Forms
 				_APP_CONFIG = ProjectStorageManager.GetConfiguration(_FileId);
 
 				// Compares major.minor.build with the minimum version. For example, 2014.5.6 is
-				// rejected and 2014.5.7 is accepted. A rejected project stays in _APP_CONFIG, but
-				// the details panel is not shown.
+				// rejected and 2014.5.7 is accepted. A rejected project is not kept in _APP_CONFIG.
 				if (new Version(
 					_APP_CONFIG.EZBuilderVersionMajor,
 					_APP_CONFIG.EZBuilderVersionMinor,
 					_APP_CONFIG.EZBuilderVersionBuild) < _MININUM_VERSION)
 				{
 					TALBERELManager.Log("The file you are attempting to open is too old for this version of ARC Mobile. The file must be resaved with a new version of ARC Windows");
+					_APP_CONFIG = null;
 					await
 						DisplayAlert("Incompatible Project Version", "The project that you are attempting to load is not compatible with this ARC version. Check log file.", "Ok");
 					return;
@@ -644,6 +647,7 @@ namespace ARC.Forms
 			catch (Exception ex)
 			{
 				TALBERELManager.Log("Error loading File Id {0}: {1}", id, ex);
+				_APP_CONFIG = null;
 				// The alert is sent to the main thread because this catch may run after an await
 				// on another thread.
 				Device.BeginInvokeOnMainThread(async () =>
