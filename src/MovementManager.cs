@@ -18,9 +18,9 @@ namespace ARC
 
         public event OnSpeedChangedHandler OnSpeedChanged;
 
-        private byte _lastSpeedLeft = 0;
+        private byte _lastSpeedLeft = MAX_SPEED;
 
-        private byte _lastSpeedRight = 0;
+        private byte _lastSpeedRight = MAX_SPEED;
 
         private MovementDirectionEnum _currentDirection = MovementDirectionEnum.Stop;
 
