@@ -316,6 +316,9 @@ namespace ARC.Scripting.JavaScript
             }
             catch (Exception ex)
             {
+                // A helper object's error comes wrapped by the reflection call that reached it.
+                if (ex is TargetInvocationException)
+                    ex = ex.InnerException;
                 return ex.Message;
             }
             finally
@@ -370,6 +373,8 @@ namespace ARC.Scripting.JavaScript
             }
             catch (Exception ex)
             {
+                if (ex is TargetInvocationException)
+                    ex = ex.InnerException;
                 // A "Stack empty." message is not reported as an error.
                 if (ex.Message != "Stack empty.")
                     RaiseOnError(ex.Message);
