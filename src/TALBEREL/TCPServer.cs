@@ -110,16 +110,14 @@ namespace TALBEREL
 
         public void Stop()
         {
-            // Clients are closed first, then the listener. Aborting the listen thread raises the
-            // ThreadAbortException caught in listenForClients.
+            // Clients are closed first, then the listener, which ends the accept loop in
+            // listenForClients.
             DisconnectClients();
 
             if (_tcpListener != null)
                 _tcpListener.Stop();
             _tcpListener = null;
 
-            if (_listenThread != null)
-                _listenThread.Abort();
             _listenThread = null;
 
             _isRunning = false;
@@ -175,7 +173,7 @@ namespace TALBEREL
             {
                 _tcpListener.Start();
 
-                // Runs until Stop aborts this thread.
+                // Runs until Stop stops the listener.
                 while (_listenThread.ThreadState == ThreadState.Running)
                 {
                     // Find an available client slot
