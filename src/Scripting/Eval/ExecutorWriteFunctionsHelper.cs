@@ -129,9 +129,8 @@ namespace ARC.Scripting.Eval
             string url = parameters[0].ToString();
 
             var uri = Android.Net.Uri.Parse(url);
-            // The intent is built but never started, so no page opens; the call always reports
-            // true.
             var intent = new Android.Content.Intent(Android.Content.Intent.ActionView, uri);
+            SharedForms.Android.MainActivity.Instance.StartActivity(intent);
             return true;
         }
         
