@@ -319,16 +319,14 @@ namespace ARC
                 else
                     input2 = input2 + servo.Minimum;
 
-                // This clamps to the servo's limits before Multiplier is applied. As a result, the
-                // value actually sent can fall outside Minimum..Maximum when Multiplier is not 1.
-                if (input2 > servo.Maximum)
-                    input2 = servo.Maximum;
-                else if (input2 < servo.Minimum)
-                    input2 = servo.Minimum;
-
                 var multiplier = servo.Multiplier;
 
                 decimal output = Math.Abs(input2 * multiplier);
+
+                if (output > servo.Maximum)
+                    output = servo.Maximum;
+                else if (output < servo.Minimum)
+                    output = servo.Minimum;
 
                 // BoardIndex must be less than EZBs.Length, or this throws IndexOutOfRange.
                 perBoardServos[servo.BoardIndex].Add(new TALBEREL.Classes.ServoPositionItem(servo.Port, (int)output));
@@ -358,7 +356,7 @@ namespace ARC
             else
                 currentPosition += steps;
 
-            // Unlike SetServoPositionScalar, the clamp here is applied after Multiplier.
+            // As in SetServoPositionScalar, the clamp here is applied after Multiplier.
             decimal output = Math.Abs(currentPosition * servo.Multiplier);
 
             if (output > servo.Maximum)
