@@ -298,9 +298,8 @@ namespace ARC.Scripting
 
 
         /// <summary>
-        /// On a scalar the index picks one character of the stored text and returns it quoted. That
-        /// stored text includes the quote marks, so index 0 of a string value is the opening quote
-        /// itself. An index out of range throws.
+        /// On a scalar the index picks one character of the text without its quote marks and
+        /// returns it quoted. An index out of range throws.
         /// </summary>
         public static string GetVariable(string variableName, int index)
         {
@@ -313,7 +312,7 @@ namespace ARC.Scripting
 
             if (Variables.ContainsKey(variableName) == true)
             {
-                return quote(Variables[variableName].Value.Substring(index, 1));
+                return quote(EZScript.Helper.GetCharAt(Variables[variableName].Value, index));
             }
             else if (VariablesArray.ContainsKey(variableName))
             {
@@ -650,9 +649,8 @@ namespace ARC.Scripting
 
 
         /// <summary>
-        /// For a scalar the index works on the stored text, where quotes count as characters. The
-        /// character at the index is replaced by value's text and the result is then checked again
-        /// for quoting, so a string value picks up another pair of quotes each time.
+        /// For a scalar the index works on the text without its quote marks. The character at the
+        /// index is replaced by value's text and the result is then checked again for quoting.
         /// </summary>
         public static void SetVariable(string variableName, object value, int index)
         {
@@ -672,8 +670,7 @@ namespace ARC.Scripting
                 //
                 VariableTypeCls v = Variables[variableName];
 
-                v.SetValue(v.Value.Remove(index, 1));
-                v.SetValue(v.Value.Insert(index, value.ToString()));
+                v.SetValue(EZScript.Helper.StripStartEndQuotes(v.Value).Remove(index, 1).Insert(index, value.ToString()));
 
                 Variables.AddOrUpdate(variableName, v, (s, i) => i = v);
             }
