@@ -2,6 +2,7 @@ using TALBEREL;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace ARC.Scripting.EZScript
 {
@@ -303,18 +304,8 @@ namespace ARC.Scripting.EZScript
         {
             string str = obj.ToString();
 
-            // Double backslashes are replaced first. So "\\\\n" becomes "\\n", and the next step
-            // then turns it into a newline.
-            str = str.Replace("\\\\", "\\");
-            str = str.Replace("\\a", "\a");
-            str = str.Replace("\\b", "\b");
-            str = str.Replace("\\f", "\f");
-            str = str.Replace("\\n", "\n");
-            str = str.Replace("\\r", "\r");
-            str = str.Replace("\\t", "\t");
-            str = str.Replace("\\v", "\v");
-
-            return str;
+            // One pass over the escapes, so "\\\\n" is an escaped backslash followed by n.
+            return Regex.Replace(str, @"\\([\\abfnrtv])", m => "\\\a\b\f\n\r\t\v"["\\abfnrtv".IndexOf(m.Groups[1].Value)].ToString());
         }
         /// <summary>
         /// Strip off quotes on front and end, if no quotes exist, nothing happens.
