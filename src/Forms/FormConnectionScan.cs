@@ -120,9 +120,9 @@ namespace ARC.Forms
                         _containsInitMessage = false;
                     }
 
-                    // Convert.ToInt16 accepts ports only up to 32767; a higher or non-numeric port
-                    // throws and is logged, and the next receive is then never started.
-                    TALBERELInstance talberelInstance = new TALBERELInstance() { Type = strSplit[0], Name = strSplit[1], IPAddress = strSplit[2], Port = Convert.ToInt16(strSplit[3]) };
+                    // A non-numeric port throws and is logged, and the next receive is then never
+                    // started.
+                    TALBERELInstance talberelInstance = new TALBERELInstance() { Type = strSplit[0], Name = strSplit[1], IPAddress = strSplit[2], Port = Convert.ToInt32(strSplit[3]) };
 
                     bool foundDevice = false;
 
