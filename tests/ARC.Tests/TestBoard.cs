@@ -21,10 +21,10 @@ namespace ARC.Tests
         public readonly int Port;
         readonly ConcurrentQueue<string> _printed = new ConcurrentQueue<string>();
 
-        public TestBoard(bool connect = true)
+        public TestBoard(bool connect = true, int firstPort = 20000)
         {
-            // A free port under 32768: the scan page reads announced ports as Int16.
-            for (Port = Random.Shared.Next(20000, 30000); ; Port = Random.Shared.Next(20000, 30000))
+            // A free port of the 10000 from firstPort.
+            for (Port = Random.Shared.Next(firstPort, firstPort + 10000); ; Port = Random.Shared.Next(firstPort, firstPort + 10000))
             {
                 Server = new BoardServer(Port) { Output = _printed.Enqueue };
                 try
