@@ -100,7 +100,9 @@ namespace ARC.Tests
                     TALBERELManager.EZBs[0].Connect(board.Address);
                     board.Server.Stop();
 
-                    Assert.True(SpinWait.SpinUntil(() => !TALBERELManager.EZBs[0].IsConnected, 10000));
+                    // The event follows the link's drop, after the handlers added before this one.
+                    Assert.True(SpinWait.SpinUntil(() => changes.Count == 4, 10000));
+                    Assert.False(TALBERELManager.EZBs[0].IsConnected);
                     Assert.Equal(new[] { true, false, true, false }, changes.ToArray());
                 }
             }

@@ -84,7 +84,9 @@ namespace ARC.Tests
             }
 
             // Starting a script stops the one running: it ends before the new one runs.
-            executor.StartScriptASync(new ScriptDefinition("", "", "sleep(300); setVar('$Earlier', 1);"));
+            // A stop is awaited until the script runs in the engine: one sent as it starts is lost.
+            executor.StartScriptASync(new ScriptDefinition("", "", "setVar('$EarlierRuns', 1); sleep(300); setVar('$Earlier', 1);"));
+            Assert.True(SpinWait.SpinUntil(() => VariableManager.DoesVariableExist("$EarlierRuns"), 3000));
             executor.StartScriptASync(new ScriptDefinition("", "", "sleep(300); setVar('$Later', 1);"));
             Assert.True(SpinWait.SpinUntil(() => VariableManager.DoesVariableExist("$Later"), 3000));
             Assert.False(VariableManager.DoesVariableExist("$Earlier"));
@@ -103,8 +105,8 @@ namespace ARC.Tests
 
             var loop = ScriptManager.GetExecutor("Blink");
             Assert.True(SpinWait.SpinUntil(() => !loop.IsScriptRunning, 5000));
-            loop.StartScriptASync(new ScriptDefinition("", "", "while (true) { sleep(10); }"));
-            Assert.True(SpinWait.SpinUntil(() => loop.IsScriptRunning, 2000));
+            loop.StartScriptASync(new ScriptDefinition("", "", "setVar('$LoopRuns', 1); while (true) { sleep(10); }"));
+            Assert.True(SpinWait.SpinUntil(() => VariableManager.DoesVariableExist("$LoopRuns"), 2000));
             EZ("ControlCommand(\"Blink\", ScriptStop)");
             Assert.True(SpinWait.SpinUntil(() => !loop.IsScriptRunning, 2000));
 
