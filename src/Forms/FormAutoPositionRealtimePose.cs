@@ -77,9 +77,9 @@ namespace ARC.Forms
             _layoutInterface.HeightRequest = FormMainMenu._SCREEN_SIZE.Height;
 
             // Control points use an 841 by 511 coordinate space, scaled here to the layout's
-            // measured size.
-            float scalarW = TALBEREL.Functions.GetScalarFromRange((int)_layoutInterface.Width, 841, 0);
-            float scalarH = TALBEREL.Functions.GetScalarFromRange((int)_layoutInterface.Height, 511, 0);
+            // requested size, since it is not measured yet.
+            float scalarW = TALBEREL.Functions.GetScalarFromRange((int)_layoutInterface.WidthRequest, 841, 0);
+            float scalarH = TALBEREL.Functions.GetScalarFromRange((int)_layoutInterface.HeightRequest, 511, 0);
 
             var img = new Image() { Aspect = Aspect.AspectFit };
             // An empty snapshot on the control falls back to the snapshot in the app
@@ -89,7 +89,7 @@ namespace ARC.Forms
             else
                 img.Source = ImageSource.FromStream(() => new MemoryStream(FormMainMenu._APP_CONFIG.ValraTia.Snapshot));
 
-            _layoutInterface.Children.Add(img, new Rectangle(0, 0, _layoutInterface.Width, _layoutInterface.Height));
+            _layoutInterface.Children.Add(img, new Rectangle(0, 0, _layoutInterface.WidthRequest, _layoutInterface.HeightRequest));
 
             for (int i = 0; i < _cf.AutoPositioner.AutoPositionConfig.Servos.Length; i++)
             {

@@ -76,8 +76,8 @@ namespace ARC.Forms
         }
 
         /// <summary>
-        /// Loading happens on each appearance rather than in the constructor because the layout
-        /// needs its measured width and height and the menu's height.
+        /// Loading happens on each appearance rather than in the constructor; the layout is sized
+        /// from the screen less the menu's height, as it is not measured yet.
         /// </summary>
         protected override void OnAppearing()
         {
@@ -132,9 +132,9 @@ namespace ARC.Forms
             _layoutInterface.HeightRequest = FormMainMenu._SCREEN_SIZE.Height - _slMenu.Height;
 
             // Control points are placed in an 841 by 511 coordinate space, and these scalars map
-            // that space onto the layout's measured size.
-            float scalarW = TALBEREL.Functions.GetScalarFromRange((int)_layoutInterface.Width, 841, 0);
-            float scalarH = TALBEREL.Functions.GetScalarFromRange((int)_layoutInterface.Height, 511, 0);
+            // that space onto the layout's requested size, since it is not measured yet.
+            float scalarW = TALBEREL.Functions.GetScalarFromRange((int)_layoutInterface.WidthRequest, 841, 0);
+            float scalarH = TALBEREL.Functions.GetScalarFromRange((int)_layoutInterface.HeightRequest, 511, 0);
 
             var img = new Image() { Aspect = Aspect.AspectFit };
             // An empty snapshot on the control falls back to the snapshot held in the app
@@ -144,7 +144,7 @@ namespace ARC.Forms
             else
                 img.Source = ImageSource.FromStream(() => new MemoryStream(FormMainMenu._APP_CONFIG.ValraTia.Snapshot));
 
-            _layoutInterface.Children.Add(img, new Rectangle(0, 0, _layoutInterface.Width, _layoutInterface.Height));
+            _layoutInterface.Children.Add(img, new Rectangle(0, 0, _layoutInterface.WidthRequest, _layoutInterface.HeightRequest));
 
             _lblHelpDetails = new Label
             {

@@ -239,12 +239,12 @@ namespace ARC.Forms
                     VariableManager.SetVariable(_cf.WiiRemote.WiiAccelVariableY, y);
                 }
 
-                if (_lastAccelX != x && _isTracking)
+                if ((_cf.WiiRemote.WiiUseAccelerometerServos || _lastAccelX != x) && _isTracking)
                 {
                     if (_cf.WiiRemote.WiiUseAccelerometerServos)
                     {
                         // Maps tilt in the range -1 to 1 onto the servo's range. In this mode
-                        // _lastAccelX is never updated, so the servo is sent a position on every
+                        // there is no change test, so the servo is sent a position on every
                         // tick while tracking.
                         TALBERELManager.SetServoPositionScalar(_cf.WiiRemote.ServoWiiX, -1, 1, (float)x);
                     }
@@ -260,7 +260,7 @@ namespace ARC.Forms
                     }
                 }
 
-                if (_lastAccelY != y && _isTracking)
+                if ((_cf.WiiRemote.WiiUseAccelerometerServos || _lastAccelY != y) && _isTracking)
                 {
                     if (_cf.WiiRemote.WiiUseAccelerometerServos)
                     {

@@ -95,6 +95,16 @@ namespace ARC.Tests
         });
 
         [Fact]
+        public void TheInterfaceBuilderCameraOpensTheSettingsOfTheCameraItShows() => WithVideo(board =>
+        {
+            var app = Open("Remote Camera");
+            app.WaitFor("picture 320x240");
+            app.Tap("UCCameraViewPort");
+            Assert.Contains("== FormCameraSettings", app.Text);
+            Assert.Equal("Front Camera", Shown<UCCameraViewPort>()._cf.Title);
+        });
+
+        [Fact]
         public void TheTargetLeavingTheViewDuringATurnStopsTheRobot() => WithVideo(board =>
         {
             var app = Open("Camera");
@@ -139,6 +149,17 @@ namespace ARC.Tests
                 board.Printed("servo D12 = 30");
                 board.Printed("servo D12 = 150");
             }
+        }
+
+        [Fact]
+        public void ThePoseViewPlacesEachServoAtItsControlPointScaledToTheScreen()
+        {
+            var app = Open("Walker");
+            app.Tap("Pose View");
+            var selector = ((IElementController)FormMainMenu._NavigationPage.CurrentPage).Descendants().OfType<UCServoPositionSelector>().Last();
+
+            Assert.Equal(540 * FormMainMenu._SCREEN_SIZE.Width / 841, selector.Bounds.X, 3);
+            Assert.Equal(250 * FormMainMenu._SCREEN_SIZE.Height / 511, selector.Bounds.Y, 3);
         }
 
         [Fact]

@@ -158,10 +158,13 @@ namespace ARC.Tests
                 app.Tap("Wii Servos");
                 app.Tap("home");
                 WaitForVariable("$Tracking", "1");
+                board.Printed("servo D0 = 90");
 
                 app.Do("tilt 0.5 -0.5");
                 board.Printed("servo D0 = 130");
                 board.Printed("servo D1 = 50");
+                app.Do("tilt 0 0");
+                Assert.True(SpinWait.SpinUntil(() => board.Lines.Count(l => l == "servo D1 = 90") == 2, 5000), "D1 not centred again");
 
                 app.Tap("home");
                 WaitForVariable("$Tracking", "0");

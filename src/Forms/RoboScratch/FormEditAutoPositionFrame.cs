@@ -85,9 +85,9 @@ namespace ARC.Forms.RoboScratch
             _layoutInterface.HeightRequest = FormMainMenu._SCREEN_SIZE.Height;
 
             // Scale factors that map control-point coordinates laid out for an 841x511 area onto
-            // the current layout size.
-            float w = Functions.GetScalarFromRange((int)_layoutInterface.Width, 841, 0);
-            float h = Functions.GetScalarFromRange((int)_layoutInterface.Height, 511, 0);
+            // the requested layout size, since it is not measured yet.
+            float w = Functions.GetScalarFromRange((int)_layoutInterface.WidthRequest, 841, 0);
+            float h = Functions.GetScalarFromRange((int)_layoutInterface.HeightRequest, 511, 0);
             
             Image img = new Image { Aspect = Aspect.Fill };
 
@@ -98,7 +98,7 @@ namespace ARC.Forms.RoboScratch
             else
                 img.Source = ImageSource.FromStream(() => { return new System.IO.MemoryStream(FormMainMenu._APP_CONFIG.ValraTia.Snapshot); });
 
-            _layoutInterface.Children.Add(img, new Rectangle(0, 0, _layoutInterface.Width, _layoutInterface.Height), AbsoluteLayoutFlags.None);
+            _layoutInterface.Children.Add(img, new Rectangle(0, 0, _layoutInterface.WidthRequest, _layoutInterface.HeightRequest), AbsoluteLayoutFlags.None);
 
             _autoPositionFrame = _autoPosition.Config.GetFrameByTitle(_frameName);
             // Moves the robot to the edited pose so it matches the values shown.

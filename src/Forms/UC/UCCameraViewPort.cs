@@ -133,9 +133,7 @@ namespace ARC.Forms.UC
                 if (_allowCameraSettings)
                 {
                     StopCamera();
-                    var r = FormMainMenu.GetConfigurationFormByType("CameraDevice");
-                    if (r.Length > 0)
-                        await Navigation.PushAsync(new FormCameraSettings(r[0]));
+                    await Navigation.PushAsync(new FormCameraSettings(_cf));
                 }
             }
         }
