@@ -552,7 +552,7 @@ namespace ARC.Forms.Blockly
         {
             var result = await _webView.EvaluateJavascript(
                 string.Format("var banana = setWorkspaceXML('{0}');",
-                _XML_FILESHEET.Replace("'", "")));
+                escapeJavaScriptString(xml)));
         }
     }
 }
