@@ -255,6 +255,15 @@ namespace ARC.Forms {
             if (e.Error != null) {
                 // Error completing
                 TALBERELManager.Log("GetEZBuilderFileInfoV3Completed: {0}", e);
+                // Only the first failure alerts and pops; the remaining info requests are cancelled
+                // and later failures find the list empty.
+                if (_stateInfos.Count == 0) {
+                    return;
+                }
+                foreach (object state in _stateInfos) {
+                    _ws.CancelAsync(state);
+                }
+                _stateInfos.Clear();
                 // Any single failed info request pops the whole page, discarding items already
                 // shown.
                 Xamarin.Forms.Device.BeginInvokeOnMainThread(async () => {
