@@ -38,6 +38,8 @@ namespace ARC.Forms
         private object _stateCategories = new Object();
         private object _stateCustomers = new Object();
 
+        private bool _listErrorShown = false;
+
         private string _authGuid = String.Empty;
 
         public FormEZCloudPublic1() : base(SelectedPageEnum.Public_Apps)
@@ -216,6 +218,9 @@ namespace ARC.Forms
 
                 Device.BeginInvokeOnMainThread(async () =>
                 {
+                    if (_listErrorShown)
+                        return;
+                    _listErrorShown = true;
                     await DisplayAlert(e.Error.Message, "Error, check application log", "Ok");
                     await Navigation.PopAsync();
                 });
@@ -258,6 +263,9 @@ namespace ARC.Forms
 
                 Device.BeginInvokeOnMainThread(async () =>
                 {
+                    if (_listErrorShown)
+                        return;
+                    _listErrorShown = true;
                     await DisplayAlert(e.Error.Message, "Error, check application log", "Ok");
                     await Navigation.PopAsync();
                 });
