@@ -33,6 +33,7 @@ namespace ARC.Forms
 
         private valratia_apps.WebService _ws;
         private int _itemsLeftToDownload;
+        private bool _detailErrorShown;
 
         private UILabel _lblStatus;
         private StackLayout _stackApps;
@@ -78,6 +79,7 @@ namespace ARC.Forms
             }
 
             _ws = new WebService();
+            _detailErrorShown = false;
 
             _ws.GetEZBuilderFileListV4Completed += _ws_GetEZBuilderFileListV4Completed;
             _ws.GetEZBuilderFileInfoV4Completed += _ws_GetEZBuilderFileInfoV4Completed;
@@ -174,6 +176,12 @@ namespace ARC.Forms
             if (e.Error != null)
             {
                 TALBERELManager.Log("GetEZBuilderFileInfoV4Completed: {0}", e);
+
+                if (_detailErrorShown)
+                {
+                    return;
+                }
+                _detailErrorShown = true;
 
                 Device.BeginInvokeOnMainThread(async () =>
                 {
