@@ -306,10 +306,23 @@ namespace ARC.Forms
                 return;
             }
 
-            foreach (var item in e.Result)
+            try
             {
-                var config = _ws.GetServoProfileV2(_authGuid, item.ID);
-                ServoProfileStorageManager.Save(config, item);
+                foreach (var item in e.Result)
+                {
+                    var config = _ws.GetServoProfileV2(_authGuid, item.ID);
+                    ServoProfileStorageManager.Save(config, item);
+                }
+            }
+            catch (Exception ex)
+            {
+                TALBERELManager.Log("GetServoProfileListCompleted: {0}", ex);
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    await DisplayAlert(ex.Message, "Error, check application log", "Ok");
+                    await Navigation.PopAsync();
+                });
+                return;
             }
 
 
