@@ -54,6 +54,7 @@ public class FormPreferences : FormMainMenuFrame {
         // because OnDisappearing disposes it.
         _ws = new ARC.valratia_apps.WebService();
         _ws.GetWebAuthGuidCompleted += _ws_GetWebAuthGuidCompleted;
+        _btnSaveOrCreate.Button1.IsEnabled = true;
 
         base.OnAppearing();
     }
