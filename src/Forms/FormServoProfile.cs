@@ -122,6 +122,8 @@ namespace ARC.Forms
             if (cf == null)
                 throw new Exception("This project does not contain an AutoPosition control for creating a servo profile");
 
+            _layoutInterface.Children.Clear();
+
             
 
 
