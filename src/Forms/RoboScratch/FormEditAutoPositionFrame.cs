@@ -135,8 +135,10 @@ namespace ARC.Forms.RoboScratch
             _lblHelpDetails.TextColor = Color.Yellow;
             _lblHelpDetails.Text = "Touch a servo value and drag left/right to adjust the degrees";
             _lblHelpDetails.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
-            // Places the label 10 units to the right of the back button's current bounds.
+            // Places the label 10 units to the right of the back button, updated once the button is
+            // laid out.
             _layoutInterface.Children.Add(_lblHelpDetails, new Point(_btnBack.Bounds.Right + 10, 0));
+            _btnBack.SizeChanged += (s, e) => AbsoluteLayout.SetLayoutBounds(_lblHelpDetails, new Rectangle(_btnBack.Bounds.Right + 10, 0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
         }
 
         
