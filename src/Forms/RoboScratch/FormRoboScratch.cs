@@ -482,9 +482,12 @@ namespace ARC.Forms.RoboScratch
         private void _ts_OnQueueCompleted(EZTaskScheduler sender)
         {
             // Resetting to -1 before redrawing clears the running highlight.
-            _currentRunningScriptIndex = -1;
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                _currentRunningScriptIndex = -1;
 
-            redrawConnectors();
+                redrawConnectors();
+            });
 
             // The queue completes off the UI thread, so the button is reset through the main
             // thread.
@@ -519,16 +522,17 @@ namespace ARC.Forms.RoboScratch
                 return;
             else
             {
-                redrawConnectors();
+                Device.BeginInvokeOnMainThread(redrawConnectors);
 
                 // This call blocks the scheduler's thread until the script finishes. Because of
                 // that, "Wait" blocks really hold up the following steps.
                 _executor.StartScriptBlocking(new ARC.Config.Sub.Reusable.ScriptDefinition("", "", o.ToString()));
 
-                // The index is incremented after the blocking script returns. redrawConnectors,
-                // called before the script, therefore highlights the step about to run. This
-                // relies on the index having been reset to 0 in bStartStop_Clicked.
-                ++_currentRunningScriptIndex;
+                // The index is incremented after the blocking script returns, on the main thread
+                // in turn with the redraws, so the redraw queued before the script highlights the
+                // step about to run. This relies on the index having been reset to 0 in
+                // bStartStop_Clicked.
+                Device.BeginInvokeOnMainThread(() => ++_currentRunningScriptIndex);
             }
         }
 
