@@ -102,7 +102,7 @@ namespace ARC.Forms.RoboScratch.UC
         /// </summary>
         public override void SetConfiguration(Item item)
         {
-            _selectedMicIndex = item.Num1;
+            SetTrack(item.Num1);
 
             FormMic.AUDIO_BUFFER[0] = item.Audio1;
             FormMic.AUDIO_BUFFER[1] = item.Audio2;
