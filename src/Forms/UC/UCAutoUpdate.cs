@@ -147,7 +147,10 @@ namespace ARC.Forms.UC
 
                             // Reads come in chunks of at most 8192 bytes, never past the expected
                             // size; for example a 20000-byte file arrives as 8192, 8192 and 3616.
-                            offset += stream.Read(buffer, offset, Math.Min((int)PSD.FileSize - offset, 8192));
+                            int read = stream.Read(buffer, offset, Math.Min((int)PSD.FileSize - offset, 8192));
+                            if (read == 0)
+                                throw new System.IO.EndOfStreamException("Download ended before the expected file size was reached.");
+                            offset += read;
                             // Progress is a fraction from 0 to 1, as ProgressBar expects; after
                             // the first chunk of a 20000-byte file it is 8192/20000, about 0.41.
                             double percent = (double)offset / (double)PSD.FileSize;
