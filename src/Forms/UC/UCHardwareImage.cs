@@ -13,7 +13,7 @@ namespace ARC.Forms.UC
         /// non-empty JPEG bytes are assigned.
         /// </summary>
         public static readonly BindableProperty JPEGDataProperty = BindableProperty.Create(
-            "SetJPEGData", typeof(byte[]), typeof(UCHardwareImage), defaultValue: new byte[0], defaultBindingMode: BindingMode.OneWayToSource);
+            "SetJPEGData", typeof(byte[]), typeof(UCHardwareImage), defaultValue: new byte[0], defaultBindingMode: BindingMode.OneWay);
         public byte[] SetJPEGData
         {
             get { return (byte[])GetValue(JPEGDataProperty); }
