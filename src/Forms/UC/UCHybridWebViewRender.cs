@@ -36,9 +36,14 @@ namespace ARC.Forms.UC
 
                     Device.BeginInvokeOnMainThread(() =>
                         {
-                            // If Control is null, the callback never runs and WaitOne below blocks
-                            // forever.
-                            Control?.EvaluateJavascript(js, new JavascriptCallback((r) =>
+                            // If Control is null, the callback never runs, so the event is set here
+                            // and an empty result is returned.
+                            if (Control == null)
+                            {
+                                reset.Set();
+                                return;
+                            }
+                            Control.EvaluateJavascript(js, new JavascriptCallback((r) =>
                             {
                                 response = r;
                                 reset.Set();
