@@ -103,7 +103,9 @@ namespace ARC.Forms.UIHelpers
         {
             get
             {
-                // With nothing selected SelectedIndex is -1 and this indexing throws.
+                // Returns null when nothing is selected (SelectedIndex is -1).
+                if (SelectedIndex < 0)
+                    return null;
                 return Items[SelectedIndex];
             }
             set
