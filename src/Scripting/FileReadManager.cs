@@ -50,10 +50,9 @@ namespace ARC.Scripting
                 if (k.Key.Equals(filename, StringComparison.InvariantCultureIgnoreCase))
                     return k.Value;
             }
-            // OpenOrCreate means that reading a missing file creates it empty, so any read on a
-            // new name leaves a zero-length file behind. ReadWrite sharing lets other code write
-            // the same file while it stays open here.
-            var f = File.Open(filename, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+            // The file is opened for reading only, and a missing file is not created. ReadWrite
+            // sharing lets other code write the same file while it stays open here.
+            var f = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             _files.Add(new KeyValuePair<string, FileStream>(filename, f));
             OnCollectionChanged?.Invoke();
             return f;
@@ -173,7 +172,7 @@ namespace ARC.Scripting
         public static bool FileReadEnd(string filename)
         {
             FileStream fs = getFile(filename);
-            // This is true on an empty file, including one just created by getFile.
+            // This is true on an empty file.
             return (fs.Position == fs.Length);
         }
 
