@@ -25,11 +25,6 @@ namespace Android
             public const string RecordAudio = "android.permission.RECORD_AUDIO";
             public const string WriteExternalStorage = "android.permission.WRITE_EXTERNAL_STORAGE";
         }
-
-        public static class Permission_group
-        {
-            public const string Storage = "android.permission-group.STORAGE";
-        }
     }
 }
 

@@ -40,40 +40,37 @@ namespace SharedForms.Android
             else
             {
 
-                // A permission group name is passed where a permission name is expected; with the
-                // two storage permissions, any one not granted triggers the request.
-                if (PackageManager.CheckPermission(Manifest.Permission_group.Storage, PackageName) != Permission.Granted || PackageManager.CheckPermission(Manifest.Permission.ReadExternalStorage, PackageName) != Permission.Granted || PackageManager.CheckPermission(Manifest.Permission.WriteExternalStorage, PackageName) != Permission.Granted)
+                // Missing permissions are collected and requested together in one request; with
+                // the two storage permissions, any one not granted adds both.
+                var requested = new System.Collections.Generic.List<string>();
+                if (PackageManager.CheckPermission(Manifest.Permission.ReadExternalStorage, PackageName) != Permission.Granted || PackageManager.CheckPermission(Manifest.Permission.WriteExternalStorage, PackageName) != Permission.Granted)
                 {
-                    var permissions = new string[] { Manifest.Permission.ReadExternalStorage, Manifest.Permission.WriteExternalStorage, Manifest.Permission_group.Storage };
-                    // Every request uses code 1, and each request is issued right after the
-                    // previous one without waiting for a result.
-                    RequestPermissions(permissions, 1);
+                    requested.AddRange(new string[] { Manifest.Permission.ReadExternalStorage, Manifest.Permission.WriteExternalStorage });
                 }
 
                 if (PackageManager.CheckPermission(Manifest.Permission.RecordAudio, PackageName) != Permission.Granted)
                 {
-                    var permissions = new string[] { Manifest.Permission.RecordAudio };
-                    RequestPermissions(permissions, 1);
+                    requested.Add(Manifest.Permission.RecordAudio);
                 }
                 if (PackageManager.CheckPermission(Manifest.Permission.AccessNetworkState, PackageName) != Permission.Granted)
                 {
-                    var permissions = new string[] { Manifest.Permission.AccessNetworkState };
-                    RequestPermissions(permissions, 1);
+                    requested.Add(Manifest.Permission.AccessNetworkState);
                 }
                 if (PackageManager.CheckPermission(Manifest.Permission.AccessWifiState, PackageName) != Permission.Granted)
                 {
-                    var permissions = new string[] { Manifest.Permission.AccessWifiState };
-                    RequestPermissions(permissions, 1);
+                    requested.Add(Manifest.Permission.AccessWifiState);
                 }
                 if (PackageManager.CheckPermission(Manifest.Permission.AccessFineLocation, PackageName) != Permission.Granted)
                 {
-                    var permissions = new string[] { Manifest.Permission.AccessFineLocation };
-                    RequestPermissions(permissions, 1);
+                    requested.Add(Manifest.Permission.AccessFineLocation);
                 }
                 if (PackageManager.CheckPermission(Manifest.Permission.ChangeWifiState, PackageName) != Permission.Granted)
                 {
-                    var permissions = new string[] { Manifest.Permission.ChangeWifiState };
-                    RequestPermissions(permissions, 1);
+                    requested.Add(Manifest.Permission.ChangeWifiState);
+                }
+                if (requested.Count > 0)
+                {
+                    RequestPermissions(requested.ToArray(), 1);
                 }
 
                 // Requests are asynchronous, so OnCreate carries on before the user has answered.
