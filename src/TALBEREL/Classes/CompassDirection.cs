@@ -59,9 +59,9 @@ namespace TALBEREL.Classes
                 // Atan2 spans -180 to 180 degrees, so adding 179 gives -1 to 359. X=1, Y=0 gives
                 // 179, X=0, Y=1 gives 269, and X=0, Y=0 also gives 179.
                 double degrees = ((Math.Atan2(this.Y, this.X) * 180d / Math.PI) + 179);
-                // C# % keeps the left side's sign, so 179 with Offset -200 stays -21. Offset 200
-                // gives 379 % 360 = 19.
-                degrees = (degrees + this.Offset) % 360;
+                // C# % keeps the left side's sign, so 360 is added back: 179 with Offset -200 gives
+                // 339. Offset 200 gives 379 % 360 = 19.
+                degrees = (((degrees + this.Offset) % 360) + 360) % 360;
                 return degrees;
             }
         }
