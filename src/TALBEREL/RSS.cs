@@ -117,7 +117,7 @@ namespace TALBEREL
                         // A missing pubDate throws NullReferenceException here. That and any
                         // unparseable date are swallowed, leaving PubDate at RSSMessage's default.
                         string pubDate = node["pubDate"].InnerText.ToUpper();
-                        pubDate = pubDate.Replace("EDT", "+4");
+                        pubDate = pubDate.Replace("EDT", "-4");
                         message.PubDate = Convert.ToDateTime(pubDate);
                     }
                     catch { }
