@@ -312,7 +312,7 @@ namespace ARC
                 // Example: servo range 10..170, input range 0..100, input 50. The ratio is 160/100
                 // = 1.6, input2 is 80, and adding Minimum gives 90. If inverted, it gives 170 - 80
                 // = 90.
-                int input2 = (int)(ratio * input);
+                int input2 = (int)(ratio * (input - inputMin));
 
                 if (servo.Invert)
                     input2 = servo.Maximum - input2;
