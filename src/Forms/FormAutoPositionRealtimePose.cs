@@ -70,6 +70,8 @@ namespace ARC.Forms
         void loadUI()
         {
 
+            _layoutInterface.Children.Clear();
+
             _layoutInterface.BackgroundColor = Color.White;
             _layoutInterface.WidthRequest = FormMainMenu._SCREEN_SIZE.Width;
             // Unlike the profile editor, no menu row is subtracted, because the back button sits

@@ -80,6 +80,8 @@ namespace ARC.Forms.RoboScratch
 
         private void loadUI()
         {
+            _layoutInterface.Children.Clear();
+
             _layoutInterface.BackgroundColor = Color.White;
             _layoutInterface.WidthRequest = FormMainMenu._SCREEN_SIZE.Width;
             _layoutInterface.HeightRequest = FormMainMenu._SCREEN_SIZE.Height;
