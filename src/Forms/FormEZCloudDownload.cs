@@ -168,7 +168,10 @@ namespace ARC.Forms
                                 return;
 
                             // read from the stream a mximum of the buffer size at a time
-                            bytesRead += stream.Read(buffer, bytesRead, System.Math.Min((int)_pd.FileSize - bytesRead, 8192));
+                            int read = stream.Read(buffer, bytesRead, System.Math.Min((int)_pd.FileSize - bytesRead, 8192));
+                            if (read == 0)
+                                throw new System.IO.EndOfStreamException("Download ended before the expected file size was reached.");
+                            bytesRead += read;
 
                             // Example: 4096 of 16384 bytes read gives 0.25, shown as 25%.
                             var percent = (double)bytesRead / _pd.FileSize;
