@@ -97,6 +97,7 @@ namespace ARC.Forms
             _ws = new WebService();
             _ws.AddUserV2Completed += _ws_AddUserV2Completed;
             _ws.GetCountryListCompleted += _ws_GetCountryListCompleted;
+            _btnCancelOrCreate.Button2.IsEnabled = true;
             _rowCountryId.Picker.Clear();
             _ws.GetCountryListAsync(_stateCountry);
 
