@@ -56,6 +56,13 @@ namespace ARC.Tests
             Assert.Contains("controlCommand('Sounds', \"Track_0\");", app.Text);
             Assert.Contains("controlCommand('Lights', ", app.Text);
             Assert.Contains("AutoPositionStatus", app.Text);
+
+            // A workspace written by hand, with line breaks and a quote in a text, loads as it is.
+            File.WriteAllText(Workspace("quote"), "<xml>\n<block type=\"text_print\"><value name=\"TEXT\"><block type=\"text\"><field name=\"TEXT\">it's</field></block></value></block>\n</xml>");
+            app.Tap("Back");
+            Load(app, "quote");
+            app.Tap("Code");
+            Assert.Contains("print('it\\\\'s');", app.Text);
         }
 
         [Fact]

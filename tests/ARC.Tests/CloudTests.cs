@@ -205,6 +205,20 @@ namespace ARC.Tests
                 Assert.Equal(cloud.File("rover.xml.gz"), Installed(1003));
 
                 Assert.Contains("Does not need update", update());
+
+                // A download that ends short of the size the server gave is an error, not an endless read.
+                cloud.Server.MakeNewer(1003);
+                var whole = cloud.File("rover.xml.gz");
+                var path = Path.Combine(cloud.Server.DataFolder, "rover.xml.gz");
+                File.WriteAllBytes(path, whole[..(whole.Length / 2)]);
+                try
+                {
+                    Assert.Contains("Download ended before the expected file size was reached.", update());
+                }
+                finally
+                {
+                    File.WriteAllBytes(path, whole);
+                }
             }
         }
 

@@ -141,6 +141,11 @@ namespace ARC.Tests
             Assert.StartsWith("Error on line 1: Servo takes 2 parameter(s), not 1.", EZ("Servo(D0)"));
             Assert.Equal("Error on line 1: Unknown function: Foo", EZ("$a = Foo(1)"));
             Assert.Contains("Error on line 1", EZ("Servo(D0, \"abc\")"));
+
+            // Reading a file that isn't there is an error and leaves no empty file behind.
+            string missing = System.IO.Path.Combine(TestApp.Home, "missing.txt");
+            Assert.Contains("Error on line 1", EZ("print(FileReadLine(\"" + missing + "\"))"));
+            Assert.Equal("0", EZ("print(FileExists(\"" + missing + "\"))"));
         }
     }
 }
