@@ -148,11 +148,11 @@ namespace ARC.Forms
 
         void loadUI()
         {
-            // Despite the names, this is the screen-width-to-design-width ratio and scales X and
-            // width; the next line is the height ratio and scales Y and height. Example: a
-            // 400-wide design on a 1200-wide layout gives 3, so Left 50 becomes 150.
-            float heightRationIs = Functions.GetScalarFromRange((int)_layoutInterface.WidthRequest, _cf.Width, 0);
-            float widthRatioIs = Functions.GetScalarFromRange((int)_layoutInterface.HeightRequest, _cf.Height, 0);
+            // The screen-width-to-design-width ratio scales X and width; the height ratio scales Y
+            // and height. Example: a 400-wide design on a 1200-wide layout gives 3, so Left 50
+            // becomes 150.
+            float widthRatio = Functions.GetScalarFromRange((int)_layoutInterface.WidthRequest, _cf.Width, 0);
+            float heightRatio = Functions.GetScalarFromRange((int)_layoutInterface.HeightRequest, _cf.Height, 0);
 
             // load any images into the background
             if(_cf.InterfaceBuilderCfg.BGImage.Length> 0)
@@ -174,7 +174,7 @@ namespace ARC.Forms
             foreach(var cfg in _cf.InterfaceBuilderCfg.InterfaceBuilderCfgObjects)
             {
                 // fix any ratio difference
-                var layoutRectangle = new Xamarin.Forms.Rectangle((int)(cfg.Left * heightRationIs), (int)(cfg.Top * widthRatioIs), (int)(cfg.Width * heightRationIs), (int)(cfg.Height * widthRatioIs));
+                var layoutRectangle = new Xamarin.Forms.Rectangle((int)(cfg.Left * widthRatio), (int)(cfg.Top * heightRatio), (int)(cfg.Width * widthRatio), (int)(cfg.Height * heightRatio));
 
                 #region Button
                 if (cfg.InterfaceBuilderCfgObjectType == InterfaceBuilderCfgObject.InterfaceBuilderCfgObjectTypeEnum.Button)
@@ -192,7 +192,7 @@ namespace ARC.Forms
                     btn.BorderWidth = cfg.BorderWidth;
                     // Font sizes follow the vertical ratio only, so text keeps its size relative
                     // to control height when the aspect ratio changes.
-                    btn.Font = Xamarin.Forms.Font.SystemFontOfSize((cfg.FontSize * widthRatioIs));
+                    btn.Font = Xamarin.Forms.Font.SystemFontOfSize((cfg.FontSize * heightRatio));
                     btn.Script = cfg.ScriptOnClickDef;
                     _layoutInterface.Children.Add(btn, layoutRectangle);
                 }
@@ -240,7 +240,7 @@ namespace ARC.Forms
                     btn.Text = cfg.Text;
                     btn.BackgroundColor = ColorHelper.FromRgba(cfg.BGColor);
                     btn.TextColor = ColorHelper.FromRgba(cfg.FGColor);
-                    btn.FontSize = cfg.FontSize * widthRatioIs;
+                    btn.FontSize = cfg.FontSize * heightRatio;
                     _layoutInterface.Children.Add(btn, layoutRectangle);
                 }
                 #endregion
@@ -251,7 +251,7 @@ namespace ARC.Forms
                     scriptLabel.Script = cfg.Text;
                     scriptLabel.BackgroundColor = ColorHelper.FromRgba(cfg.BGColor);
                     scriptLabel.TextColor = ColorHelper.FromRgba(cfg.FGColor);
-                    scriptLabel.FontSize = cfg.FontSize * widthRatioIs;
+                    scriptLabel.FontSize = cfg.FontSize * heightRatio;
                     scriptLabel.Interval = cfg.RefreshMS;
                     scriptLabel.UpdateDisplay();
                     _layoutInterface.Children.Add(scriptLabel, layoutRectangle);
@@ -265,7 +265,7 @@ namespace ARC.Forms
                     btn.Interval = cfg.RefreshMS;
                     btn.BackgroundColor = ColorHelper.FromRgba(cfg.BGColor);
                     btn.TextColor = ColorHelper.FromRgba(cfg.FGColor);
-                    btn.Font = Xamarin.Forms.Font.SystemFontOfSize((cfg.FontSize * widthRatioIs));
+                    btn.Font = Xamarin.Forms.Font.SystemFontOfSize((cfg.FontSize * heightRatio));
                     _layoutInterface.Children.Add(btn, layoutRectangle);
                 }
                 #endregion
@@ -339,7 +339,7 @@ namespace ARC.Forms
                 {
                     // Pads receive both ratios so their inner drawing scales the same way as their
                     // outer rectangle.
-                    var pad = new UCServoPad(cfg, heightRationIs, widthRatioIs);
+                    var pad = new UCServoPad(cfg, widthRatio, heightRatio);
 
                     _layoutInterface.Children.Add(pad, layoutRectangle);
                 }
@@ -347,7 +347,7 @@ namespace ARC.Forms
                 #region JoystickPad
                 else if (cfg.InterfaceBuilderCfgObjectType == InterfaceBuilderCfgObject.InterfaceBuilderCfgObjectTypeEnum.JoystickPad)
                 {
-                    var pad = new UCJoystickPad(cfg, heightRationIs, widthRatioIs);
+                    var pad = new UCJoystickPad(cfg, widthRatio, heightRatio);
 
                     _layoutInterface.Children.Add(pad, layoutRectangle);
                 }
