@@ -73,9 +73,8 @@ namespace ARC.Forms.UC
             infoStack.Orientation = StackOrientation.Vertical;
             mainStack.Children.Add(infoStack);
 
-            // Despite the variable name, this label shows the project's description.
-            UIHelpers.UILabel lblPrice = new UIHelpers.UILabel(_pd.Description, NamedSize.Default);
-            infoStack.Children.Add(lblPrice);
+            UIHelpers.UILabel lblDescription = new UIHelpers.UILabel(_pd.Description, NamedSize.Default);
+            infoStack.Children.Add(lblDescription);
         }
 
         /// <summary>
