@@ -258,13 +258,13 @@ namespace ARC.Scripting.JavaScript
                     continue;
                 if (val.StartsWith("Javascript.JavascriptEngine"))
                     continue;
-                if (Enum.TryParse((string)kv.Key, true, out TALBEREL.Servo.ServoPortEnum testing))
+                if (Enum.TryParse(kv.Key, true, out TALBEREL.Servo.ServoPortEnum _))
                     continue;
-                if (Enum.TryParse((string)kv.Key, true, out TALBEREL.Digital.DigitalPortEnum testing2))
+                if (Enum.TryParse(kv.Key, true, out TALBEREL.Digital.DigitalPortEnum _))
                     continue;
-                if (Enum.TryParse((string)kv.Key, true, out TALBEREL.ADC.ADCPortEnum testing3))
+                if (Enum.TryParse(kv.Key, true, out TALBEREL.ADC.ADCPortEnum _))
                     continue;
-                vars.Add(new System.Collections.Generic.KeyValuePair<string, string>((string)kv.Key, kv.Value.Value.ToString()));
+                vars.Add(new System.Collections.Generic.KeyValuePair<string, string>(kv.Key, kv.Value.Value.ToString()));
             }
 
             return vars.OrderBy(m => m.Key).ToArray();
