@@ -184,7 +184,7 @@ namespace ARC.Forms
 
                 // Each servo is driven to 90 so the effect of its offset shows from a common
                 // centre.
-                TALBERELManager.EZBs[0].Servo.SetServoPosition(p, 90);
+                TALBERELManager.EZBs[0].Servo.SetServoPosition(p, Servo.SERVO_CENTER);
             }
         }
 
@@ -205,7 +205,7 @@ namespace ARC.Forms
             TALBERELManager.EZBs[0].Servo.SetServoFineTune(servoPort, sender.Value);
             // Re-sending 90 after changing the offset makes the servo move at once to show the new
             // trim.
-            TALBERELManager.EZBs[0].Servo.SetServoPosition(servoPort, 90);
+            TALBERELManager.EZBs[0].Servo.SetServoPosition(servoPort, Servo.SERVO_CENTER);
         }
 
         private async void btnReset_Clicked(object sender, EventArgs e)
@@ -226,7 +226,7 @@ namespace ARC.Forms
                     ucns.Value = 0;
 
                     var servoPort = (TALBEREL.Servo.ServoPortEnum)ucns.Param;
-                    TALBERELManager.EZBs[0].Servo.SetServoPosition(servoPort, 90);
+                    TALBERELManager.EZBs[0].Servo.SetServoPosition(servoPort, Servo.SERVO_CENTER);
                 }
             }
 

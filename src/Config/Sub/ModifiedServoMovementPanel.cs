@@ -46,10 +46,7 @@ namespace ARC.Config.Sub
 
         public bool ModifiedServoUseStop = false; 
 
-        /// <summary>
-        /// The stop values are literal 90s rather than Servo.SERVO_CENTER.
-        /// </summary>
-        public int ModifiedServoLeftStop = 90;
-        public int ModifiedServoRightStop = 90;
+        public int ModifiedServoLeftStop = Servo.SERVO_CENTER;
+        public int ModifiedServoRightStop = Servo.SERVO_CENTER;
     }
 }
