@@ -94,8 +94,8 @@ namespace ARC.Forms
     private static void MovementManager_OnMovement2(MovementManager.MovementDirectionEnum direction, byte speedLeft, byte speedRight)
     {
       // Scales speed from 0–255 to a 0–100 duty; for example, 128 becomes about 50.
-      byte pwmLeft = (byte)TALBEREL.Functions.RemapScalar((float)speedLeft, 0, 255, 0, 100);
-      byte pwmRight = (byte)TALBEREL.Functions.RemapScalar((float)speedRight, 0, 255, 0, 100);
+      byte pwmLeft = (byte)TALBEREL.Functions.RemapScalar(speedLeft, MovementManager.MIN_SPEED, MovementManager.MAX_SPEED, 0, 100);
+      byte pwmRight = (byte)TALBEREL.Functions.RemapScalar(speedRight, MovementManager.MIN_SPEED, MovementManager.MAX_SPEED, 0, 100);
 
       // Always holds four pins in the order left A, left B, right A, right B.
       var digPorts = new DigitalItem[4];

@@ -119,8 +119,8 @@ namespace ARC.Forms
         // Each speed of 0–255 is mapped onto the range between that side's stop and forward
         // positions, so 0 gives stop and 255 gives full forward.
         TALBERELManager.PrimaryTALBEREL.Servo.SetServoPosition(
-        new ServoPositionItem(_cf.ModifiedServoMovementPanel.ModifiedServoLeftPort2.Port, speedLeft, 0, 255, _cf.ModifiedServoMovementPanel.ModifiedServoLeftStop, _cf.ModifiedServoMovementPanel.ModifiedServoLeftForward),
-        new ServoPositionItem(_cf.ModifiedServoMovementPanel.ModifiedServoRightPort2.Port, speedRight, 0, 255, _cf.ModifiedServoMovementPanel.ModifiedServoRightStop, _cf.ModifiedServoMovementPanel.ModifiedServoRightForward)
+        new ServoPositionItem(_cf.ModifiedServoMovementPanel.ModifiedServoLeftPort2.Port, speedLeft, MovementManager.MIN_SPEED, MovementManager.MAX_SPEED, _cf.ModifiedServoMovementPanel.ModifiedServoLeftStop, _cf.ModifiedServoMovementPanel.ModifiedServoLeftForward),
+        new ServoPositionItem(_cf.ModifiedServoMovementPanel.ModifiedServoRightPort2.Port, speedRight, MovementManager.MIN_SPEED, MovementManager.MAX_SPEED, _cf.ModifiedServoMovementPanel.ModifiedServoRightStop, _cf.ModifiedServoMovementPanel.ModifiedServoRightForward)
         );
         return;
       }
@@ -128,16 +128,16 @@ namespace ARC.Forms
       {
         // Turning right runs the left wheel forward and the right wheel in reverse.
         TALBERELManager.PrimaryTALBEREL.Servo.SetServoPosition(
-        new ServoPositionItem(_cf.ModifiedServoMovementPanel.ModifiedServoLeftPort2.Port, speedLeft, 0, 255, _cf.ModifiedServoMovementPanel.ModifiedServoLeftStop, _cf.ModifiedServoMovementPanel.ModifiedServoLeftForward),
-        new ServoPositionItem(_cf.ModifiedServoMovementPanel.ModifiedServoRightPort2.Port, speedRight, 0, 255, _cf.ModifiedServoMovementPanel.ModifiedServoRightStop, _cf.ModifiedServoMovementPanel.ModifiedServoRightReverse)
+        new ServoPositionItem(_cf.ModifiedServoMovementPanel.ModifiedServoLeftPort2.Port, speedLeft, MovementManager.MIN_SPEED, MovementManager.MAX_SPEED, _cf.ModifiedServoMovementPanel.ModifiedServoLeftStop, _cf.ModifiedServoMovementPanel.ModifiedServoLeftForward),
+        new ServoPositionItem(_cf.ModifiedServoMovementPanel.ModifiedServoRightPort2.Port, speedRight, MovementManager.MIN_SPEED, MovementManager.MAX_SPEED, _cf.ModifiedServoMovementPanel.ModifiedServoRightStop, _cf.ModifiedServoMovementPanel.ModifiedServoRightReverse)
         );
         return;
       }
       else if (direction == MovementManager.MovementDirectionEnum.Reverse)
       {
         TALBERELManager.PrimaryTALBEREL.Servo.SetServoPosition(
-        new ServoPositionItem(_cf.ModifiedServoMovementPanel.ModifiedServoLeftPort2.Port, speedLeft, 0, 255, _cf.ModifiedServoMovementPanel.ModifiedServoLeftStop, _cf.ModifiedServoMovementPanel.ModifiedServoLeftReverse),
-        new ServoPositionItem(_cf.ModifiedServoMovementPanel.ModifiedServoRightPort2.Port, speedRight, 0, 255, _cf.ModifiedServoMovementPanel.ModifiedServoRightStop, _cf.ModifiedServoMovementPanel.ModifiedServoRightReverse)
+        new ServoPositionItem(_cf.ModifiedServoMovementPanel.ModifiedServoLeftPort2.Port, speedLeft, MovementManager.MIN_SPEED, MovementManager.MAX_SPEED, _cf.ModifiedServoMovementPanel.ModifiedServoLeftStop, _cf.ModifiedServoMovementPanel.ModifiedServoLeftReverse),
+        new ServoPositionItem(_cf.ModifiedServoMovementPanel.ModifiedServoRightPort2.Port, speedRight, MovementManager.MIN_SPEED, MovementManager.MAX_SPEED, _cf.ModifiedServoMovementPanel.ModifiedServoRightStop, _cf.ModifiedServoMovementPanel.ModifiedServoRightReverse)
         );
         return;
       }
@@ -145,8 +145,8 @@ namespace ARC.Forms
       {
         // Turning left is the mirror of right: left wheel in reverse, right wheel forward.
         TALBERELManager.PrimaryTALBEREL.Servo.SetServoPosition(
-        new ServoPositionItem(_cf.ModifiedServoMovementPanel.ModifiedServoLeftPort2.Port, speedLeft, 0, 255, _cf.ModifiedServoMovementPanel.ModifiedServoLeftStop, _cf.ModifiedServoMovementPanel.ModifiedServoLeftReverse),
-        new ServoPositionItem(_cf.ModifiedServoMovementPanel.ModifiedServoRightPort2.Port, speedRight, 0, 255, _cf.ModifiedServoMovementPanel.ModifiedServoRightStop, _cf.ModifiedServoMovementPanel.ModifiedServoRightForward)
+        new ServoPositionItem(_cf.ModifiedServoMovementPanel.ModifiedServoLeftPort2.Port, speedLeft, MovementManager.MIN_SPEED, MovementManager.MAX_SPEED, _cf.ModifiedServoMovementPanel.ModifiedServoLeftStop, _cf.ModifiedServoMovementPanel.ModifiedServoLeftReverse),
+        new ServoPositionItem(_cf.ModifiedServoMovementPanel.ModifiedServoRightPort2.Port, speedRight, MovementManager.MIN_SPEED, MovementManager.MAX_SPEED, _cf.ModifiedServoMovementPanel.ModifiedServoRightStop, _cf.ModifiedServoMovementPanel.ModifiedServoRightForward)
         );
       }
     }

@@ -233,12 +233,12 @@ namespace ARC.Config.Sub
         /// <summary>
         /// Speeds are bytes, so they range from 0 to 255; 255 is the top of that range.
         /// </summary>
-        public byte MovementSpeedTurningLeft = 255;
-        public byte MovementSpeedTurningRight = 255;
+        public byte MovementSpeedTurningLeft = MovementManager.MAX_SPEED;
+        public byte MovementSpeedTurningRight = MovementManager.MAX_SPEED;
         public byte MovementSpeedTurningLeftMin = 10;
         public byte MovementSpeedTurningRightMin = 10;
-        public byte MovementSpeedForwardLeftWheel = 255;
-        public byte MovementSpeedForwardRightWheel = 255;
+        public byte MovementSpeedForwardLeftWheel = MovementManager.MAX_SPEED;
+        public byte MovementSpeedForwardRightWheel = MovementManager.MAX_SPEED;
         public byte SnapshotQuality = 100;
         public string HaarCascadeXML = String.Empty;
         public string HaarCascadeFilename = String.Empty;

@@ -116,7 +116,7 @@ namespace ARC.Config.Sub
         public ServoDescriptor[] ServoX;
 
         public decimal Sensitivity = 0.1M;
-        public int MaxSpeed = 255;
+        public int MaxSpeed = MovementManager.MAX_SPEED;
 
         public bool ResetWhenReleased = true;
 
