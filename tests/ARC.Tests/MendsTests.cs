@@ -8,7 +8,7 @@ using Xunit;
 namespace ARC.Tests
 {
     /// <summary>
-    /// The mends found by use (issue 9), each through the pages or the calls that reach it.
+    /// Faults found by use, each through the pages or the calls that reach it.
     /// </summary>
     public class MendsTests
     {
