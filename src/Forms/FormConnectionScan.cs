@@ -98,7 +98,7 @@ namespace ARC.Forms
         protected override void OnDisappearing()
         {
             // Closing ends the pending receive, whose callback then throws
-            // ObjectDisposedException, and that stops the loop quietly.
+            // ObjectDisposedException or a SocketException, and either stops the loop.
             _udp.Close();
             base.OnDisappearing();
         }
@@ -120,8 +120,7 @@ namespace ARC.Forms
                         _containsInitMessage = false;
                     }
 
-                    // A non-numeric port throws and is logged, and the next receive is then never
-                    // started.
+                    // A non-numeric port throws; the catch logs it and starts the next receive.
                     TALBERELInstance talberelInstance = new TALBERELInstance() { Type = strSplit[0], Name = strSplit[1], IPAddress = strSplit[2], Port = Convert.ToInt32(strSplit[3]) };
 
                     bool foundDevice = false;
@@ -167,6 +166,10 @@ namespace ARC.Forms
             catch (Exception ex)
             {
                 TALBERELManager.Log("EZ-B Broadcast Listner Error: {0}", ex.Message);
+                // A packet that can't be read is skipped; a socket error, as when the socket is
+                // closed, ends the listening.
+                if (!(ex is SocketException))
+                    _udp.BeginReceive(new AsyncCallback(getBroadcasts), null);
             }
         }
 

@@ -134,14 +134,19 @@ namespace ARC.Tests
         }
 
         [Fact]
-        public void TheScanListsABoardAnnouncingAPortAbove32767()
+        public void TheScanGoesOnPastAnUnreadableAnnouncementAndListsAPortAbove32767()
         {
             var app = TestApp.Start(true, (101, "Sample Robot", "SampleProject.xml"));
             app.OpenProject();
+            app.Tap("Connection");
+            app.Tap("Scan");
+            using (var udp = new UdpClient())
+            {
+                var junk = System.Text.Encoding.ASCII.GetBytes("EZ-B v4||Junk||127.0.0.9||no port");
+                udp.Send(junk, junk.Length, "127.0.0.1", 4242);
+            }
             using (var board = new TestBoard(connect: false, firstPort: 40000))
             {
-                app.Tap("Connection");
-                app.Tap("Scan");
                 app.WaitFor(board.Address);
                 // Leaving the page closes its listener for the next scan.
                 app.Tap("Cancel");
