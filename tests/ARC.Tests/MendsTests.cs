@@ -115,6 +115,8 @@ namespace ARC.Tests
                 app.Do("drag " + app.Number("view UCServoPad") + " 400 0");
                 board.Printed("servo D20 = 170");
                 Assert.Equal(170, TALBERELManager.EZBs[0].Servo.GetServoPosition(TALBEREL.Servo.ServoPortEnum.D20));
+                // A servo saved without limits moves over the whole servo range.
+                board.Printed("servo D21 = 1");
             }
         }
 

@@ -23,10 +23,10 @@ namespace ARC.Config.Sub
         public bool Invert;
         public Servo.ServoPortEnum Port = Servo.ServoPortEnum.NA;
         /// <summary>
-        /// Minimum and maximum both start at the middle of the range, half of SERVO_MAX.
+        /// Minimum and maximum start at the ends of the servo's range, SERVO_MIN and SERVO_MAX.
         /// </summary>
-        public int Minimum = Servo.SERVO_MAX / 2;
-        public int Maximum = Servo.SERVO_MAX / 2;
+        public int Minimum = Servo.SERVO_MIN;
+        public int Maximum = Servo.SERVO_MAX;
         public decimal Multiplier = 1;
         public string Description = "Master";
         /// <summary>
