@@ -309,7 +309,8 @@ namespace ARC.Forms
                     servoSlide.ServoPort = cfg.ServoPort2.Port;
 
                     // Rotation turns the control about its centre, so width and height are swapped
-                    // to make the rotated slider fill the designed box.
+                    // and the box is moved to keep its centre, to make the rotated slider fill the
+                    // designed box.
                     if (cfg.Orientation == InterfaceBuilderCfgObject.OrientiationEnum.Vertical)
                     {
                         // rotate the object and then swap it's width and height
@@ -318,6 +319,8 @@ namespace ARC.Forms
                         var w = layoutRectangle.Width;
                         var h = layoutRectangle.Height;
 
+                        layoutRectangle.X += (w - h) / 2;
+                        layoutRectangle.Y += (h - w) / 2;
                         layoutRectangle.Width = h;
                         layoutRectangle.Height = w;
                        

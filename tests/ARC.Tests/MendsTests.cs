@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Linq;
 using System.Threading;
+using Xamarin.Forms;
 using Xunit;
 
 namespace ARC.Tests
@@ -118,6 +120,21 @@ namespace ARC.Tests
                 // A servo saved without limits moves over the whole servo range.
                 board.Printed("servo D21 = 1");
             }
+        }
+
+        [Fact]
+        public void AVerticalServoSliderTurnsInsideItsDesignedBox()
+        {
+            var app = OpenMends();
+            app.Tap("Pad");
+            var page = (IElementController)ARC.Forms.FormMainMenu._NavigationPage.CurrentPage;
+            var panel = page.Descendants().OfType<AbsoluteLayout>().Single();
+            var slider = page.Descendants().OfType<ARC.Forms.UC.UCServoSlide>().Single();
+
+            // The designed box is 40 by 200 at 300, 20 in a 480 by 270 design.
+            Assert.Equal(-90, slider.Rotation);
+            Assert.InRange(slider.Bounds.Center.X, 320 * panel.WidthRequest / 480 - 1, 320 * panel.WidthRequest / 480 + 1);
+            Assert.InRange(slider.Bounds.Center.Y, 120 * panel.HeightRequest / 270 - 1, 120 * panel.HeightRequest / 270 + 1);
         }
 
         [Fact]
