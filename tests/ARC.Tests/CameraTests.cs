@@ -80,6 +80,18 @@ namespace ARC.Tests
         });
 
         [Fact]
+        public void RelativeServoTrackingStepsTheServosTowardTheTarget() => WithVideo(board =>
+        {
+            Open("Camera");
+            ScriptingTests.EZ("ControlCommand(\"Camera\", CameraServoTrackEnable)\nControlCommand(\"Camera\", CameraServoTrackRelativeEnable)");
+            // The square stays in the middle row of the grid, so relative tracking steps only the
+            // horizontal servo; position tracking would set the vertical one too.
+            Until(() => board.Lines.Any(l => l.StartsWith("servo D15")), "no horizontal step");
+            Thread.Sleep(500);
+            Assert.DoesNotContain(board.Lines, l => l.StartsWith("servo D16"));
+        });
+
+        [Fact]
         public void YCbCrTrackingAloneTracks() => WithVideo(board =>
         {
             Open("Remote Camera");

@@ -737,11 +737,11 @@ namespace ARC.Forms.UC
             }
             else if (windowCommand.Equals(ControlCommands.CameraServoTrackRelativeDisable, StringComparison.OrdinalIgnoreCase))
             {
-                _cf.CameraDevice.CameraPositionTracking = false;
+                _cf.CameraDevice.CameraPositionTracking = true;
             }
             else if (windowCommand.Equals(ControlCommands.CameraServoTrackRelativeEnable, StringComparison.OrdinalIgnoreCase))
             {
-                _cf.CameraDevice.CameraPositionTracking = true;
+                _cf.CameraDevice.CameraPositionTracking = false;
             }
             else if (windowCommand.Equals(ControlCommands.CameraServoTrackRelativeToggle, StringComparison.OrdinalIgnoreCase))
             {
