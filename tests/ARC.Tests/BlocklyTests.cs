@@ -40,6 +40,20 @@ namespace ARC.Tests
             Assert.Contains("== FormBlockly", app.Text);
         }
 
+        /// <summary>
+        /// Save sanitizes the name, so "name?" is saved as "name": it asks first, and No keeps
+        /// the file.
+        /// </summary>
+        static void SavingUnderANameSanitizedIntoItAsksFirst(TestApp app, string name)
+        {
+            app.Tap("Save");
+            app.Type("entry", name + "?");
+            app.Tap("Save");
+            Assert.Contains("alert \"Overwrite?\"", app.Text);
+            app.Do("answer 2");
+            app.Tap("Back");
+        }
+
         [Fact]
         public void TheEditorGetsTheProjectsListsAndShowsTheCodeOfALoadedWorkspace()
         {
@@ -100,6 +114,8 @@ namespace ARC.Tests
             app.Tap("Save");
             Assert.StartsWith("<xml><block type=\"arc_move\"", File.ReadAllText(Workspace("copy")));
 
+            SavingUnderANameSanitizedIntoItAsksFirst(app, "copy");
+
             app.Tap("Clear");
             app.Do("answer 1");
             app.Tap("Code");
@@ -117,6 +133,27 @@ namespace ARC.Tests
             app.Do("answer 1");
             Assert.False(File.Exists(Workspace("copy")));
             Assert.DoesNotContain("\"copy\"", app.Text);
+        }
+
+        [Fact]
+        public void ASavedSketchLoadsAgainAndANameSaveSanitizesIntoItAsksFirst()
+        {
+            var app = Open();
+            app.Tap("homeBtnRoboScratch.jpg");
+            app.Tap("Forward");
+            app.Tap("Save");
+            app.Type("entry", "walk");
+            app.Tap("Save");
+            Assert.Contains("<type>Forward</type>", File.ReadAllText(Path.Combine(Constants.DEFAULT_PROJECT_FOLDER, "102", "walk.roboScratchv2")));
+
+            SavingUnderANameSanitizedIntoItAsksFirst(app, "walk");
+
+            app.Tap("Clear");
+            app.Do("answer 1");
+            Assert.DoesNotContain("\"Forward\"", app.Text.Substring(app.Text.IndexOf("UCDrawable")));
+            app.Tap("Load");
+            app.Tap("walk");
+            Assert.Contains("\"Forward\"", app.Text.Substring(app.Text.IndexOf("UCDrawable")));
         }
 
         [Fact]

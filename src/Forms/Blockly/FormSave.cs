@@ -40,9 +40,10 @@ namespace ARC.Forms.Blockly
         {
             try
             {
-                // If a file with this name already exists, the user is asked before it is
-                // replaced. Answering No leaves both the file and the page as they are.
-                if (StorageManager.Exists(_btnSave.Text))
+                // If a file with this name, trimmed and sanitized as Save does, already exists, the
+                // user is asked before it is replaced. Answering No leaves both the file and the
+                // page as they are.
+                if (StorageManager.Exists(Common.Sanitize(_btnSave.Text.Trim())))
                 {
                     bool doOverwrite = await DisplayAlert("Overwrite?", _btnSave.Text, "Yes", "No");
                     if (!doOverwrite)

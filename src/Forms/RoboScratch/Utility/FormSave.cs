@@ -37,9 +37,9 @@ namespace ARC.Forms.RoboScratch.Utility
         {
             try
             {
-                // Exists compares the raw text while Save trims and sanitizes it, so the prompt
-                // only appears when the text already matches a listed name.
-                if (StorageManager.Exists(_btnSave.Text))
+                // The name is trimmed and sanitized as Save does, so the prompt appears for any
+                // text that is saved over a listed name.
+                if (StorageManager.Exists(Common.Sanitize(_btnSave.Text.Trim())))
                     if (!await DisplayAlert("Overwrite?", _btnSave.Text, "Yes", "No"))
                         return;
 
