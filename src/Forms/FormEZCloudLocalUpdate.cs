@@ -75,8 +75,13 @@ namespace ARC.Forms
         /// </summary>
         protected override void OnDisappearing()
         {
+            // The updaters are disposed and taken off the page; OnAppearing adds new ones.
             foreach (UCAutoUpdate updater in _Updaters)
+            {
                 updater.Dispose();
+                _slMainLayout.Children.Remove(updater);
+            }
+            _Updaters.Clear();
 
             if (_ws != null)
             {

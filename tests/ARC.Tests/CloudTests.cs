@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Text.RegularExpressions;
 using Cloud;
 using Xunit;
 
@@ -198,6 +199,15 @@ namespace ARC.Tests
                 }
 
                 Assert.Contains("Does not need update", update());
+
+                // Shown again after a page on top of it fails and closes, the page lists the app once.
+                var address = Common.GetRegistryEntry(Constants.RegistryKeys.CloudAddress, string.Empty);
+                Common.SetRegistryEntry(Constants.RegistryKeys.CloudAddress, "http://127.0.0.1:1");
+                app.Tap("My EZ-Cloud Apps");
+                app.WaitFor("I am unable to connect to the EZ-Cloud server.");
+                Common.SetRegistryEntry(Constants.RegistryKeys.CloudAddress, address);
+                app.Do("answer 1");
+                Assert.Single(Regex.Matches(app.WaitFor("All updates have been completed!"), "Rover -"));
 
                 cloud.Server.MakeNewer(1003);
                 Assert.Contains("Updated!", update());
