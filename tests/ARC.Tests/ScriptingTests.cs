@@ -95,6 +95,25 @@ namespace ARC.Tests
         }
 
         [Fact]
+        public void ALineRunWhileAScriptRunsIsRefusedAndTheScriptKeepsItsWaits()
+        {
+            var executor = ScriptManager.GetExecutor("Waiting");
+            VariableManager.SetVariable("$Go", 0);
+            VariableManager.SetVariable("$Waited", 0);
+            executor.StartScriptASync(new ScriptDefinition("", "WaitForChange($Go)\nWaitForChange($Go)\n$Waited = 1"));
+            Assert.True(SpinWait.SpinUntil(() => executor.IsScriptRunning, 2000));
+            Thread.Sleep(100);
+
+            Assert.Equal("Already Running", executor.ExecuteScriptSingleLine(new ScriptDefinition("", "$Waited = 2")));
+            VariableManager.SetVariable("$Go", 1);
+            Thread.Sleep(300);
+            Assert.Equal("0", VariableManager.GetVariable("$Waited"));
+
+            VariableManager.SetVariable("$Go", 2);
+            Assert.True(SpinWait.SpinUntil(() => VariableManager.GetVariable("$Waited") == "1", 2000));
+        }
+
+        [Fact]
         public void ControlCommandStartsAndStopsOtherScriptsAndReportsUnknownControls()
         {
             var app = TestApp.Start(true, (101, "Sample Robot", "SampleProject.xml"));

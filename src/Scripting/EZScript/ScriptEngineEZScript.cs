@@ -197,14 +197,15 @@ namespace ARC.Scripting.EZScript
                     return String.Empty;
                 }
 
-                // The flag is set before the running check. With it set, WaitFor and WaitForChange
-                // return at once instead of blocking the caller.
-                _singleLine = true;
-
                 if (IsScriptRunning)
                 {
                     return "Already Running";
                 }
+
+                // The flag is set after the running check, so a running script keeps its waits.
+                // With it set, WaitFor and WaitForChange return at once instead of blocking the
+                // caller.
+                _singleLine = true;
 
                 line = line.Trim();
                 if (line == String.Empty)
