@@ -104,7 +104,7 @@ namespace ARC.Forms
             Device.BeginInvokeOnMainThread(() =>
             {
                 // update the title's scale to make it look like it's spinning :)
-                _lblTitle.ScaleTo(_lblTitle.Scale + .2, (uint)_timer.Interval);
+                _lblTitle.ScaleTo(_lblTitle.Scale + .2, (uint)((System.Timers.Timer)sender).Interval);
 
                 // make the downloading spin
                 _lblDownloading.RotateXTo(_lblDownloading.RotationX + 360, 1000, Easing.Linear);
