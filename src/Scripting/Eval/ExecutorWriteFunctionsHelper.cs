@@ -1176,14 +1176,12 @@ namespace ARC.Scripting.Eval
             do
             {
                 System.Threading.Thread.Sleep(10);
-                // Return values are inverted against the other wait helpers: reaching the
-                // requested direction yields false and cancellation yields true.
                 if (dir == TALBERELManager.MovementManager.GetCurrentDirection)
                 {
-                    return false;
+                    return true;
                 }
                 if (_executor.IsCancelRequested)
-                    return true;
+                    return false;
             } while (true);
         }
 
