@@ -59,7 +59,7 @@ namespace ARC.Tests
 
         static void Until(Func<bool> condition, string what) => Assert.True(SpinWait.SpinUntil(condition, 10000), what);
 
-        static T Shown<T>() where T : Element => ((IElementController)FormMainMenu._NavigationPage.CurrentPage).Descendants().OfType<T>().Single();
+        internal static T Shown<T>() where T : Element => ((IElementController)FormMainMenu._NavigationPage.CurrentPage).Descendants().OfType<T>().Single();
 
         [Fact]
         public void TheCameraPageShowsTheVideo() => WithVideo(board =>

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Linq;
 using System.Threading;
 using Xamarin.Forms;
 using Xunit;
@@ -127,9 +126,8 @@ namespace ARC.Tests
         {
             var app = OpenMends();
             app.Tap("Pad");
-            var page = (IElementController)ARC.Forms.FormMainMenu._NavigationPage.CurrentPage;
-            var panel = page.Descendants().OfType<AbsoluteLayout>().Single();
-            var slider = page.Descendants().OfType<ARC.Forms.UC.UCServoSlide>().Single();
+            var panel = CameraTests.Shown<AbsoluteLayout>();
+            var slider = CameraTests.Shown<ARC.Forms.UC.UCServoSlide>();
 
             // The designed box is 40 by 200 at 300, 20 in a 480 by 270 design.
             Assert.Equal(-90, slider.Rotation);
